@@ -7,7 +7,9 @@ namespace com.garvilin.WeatherTyping.model {
     public class Rule {
         public enum WinAllType {
             TotalPoint = 0, // 得点優先
-            Word = 1        // 単語単位
+            Word = 1,       // 単語単位
+            None = TotalPoint, Next = TotalPoint, Mistake = TotalPoint,
+            All = Word
         }
 
         public Rule.WinAllType WinAll { get; set; }

@@ -1,1 +1,0 @@
-namespace com.garvilin.Common { }
