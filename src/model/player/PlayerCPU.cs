@@ -75,7 +75,7 @@ namespace com.garvilin.WeatherTyping.model.player
    if (mode == GameStateGame.Instance)
    {
     _times = 0;
-    _word_time = App.ApplicationBase.CurrentTime;
+    _word_time = Common.App.ApplicationBase.CurrentTime;
     _inwaittime = true;
    }
    else
@@ -141,7 +141,7 @@ namespace com.garvilin.WeatherTyping.model.player
     message.Input.Add((4 << 24) + (1 << 16) + 407);
     _sendRetire = true;
    }
-   long curtime = App.ApplicationBase.CurrentTime;
+   long curtime = Common.App.ApplicationBase.CurrentTime;
    if (_inwaittime)
    {
     if (curtime - _word_time > CalcWaitTime())
@@ -175,7 +175,7 @@ namespace com.garvilin.WeatherTyping.model.player
       CommandItem.Result result = CommandItem.Result.Ok;
       if (Input1(_current, CurrentInputCustom, ref dummy, out key).IsAccept())
       {
-       EndTime = App.ApplicationBase.CurrentTime;
+       EndTime = Common.App.ApplicationBase.CurrentTime;
        result = CommandItem.Result.Accept;
       }
       int n = 0x10000 + key;

@@ -124,7 +124,7 @@ namespace com.garvilin.WeatherTyping.model.player
    };
    message.Frame = Frame;
    long time = 0;
-   long curtime = App.ApplicationBase.CurrentTime;
+   long curtime = Common.App.ApplicationBase.CurrentTime;
    if (StartTime != 0)
    {
     time = curtime - StartTime;
