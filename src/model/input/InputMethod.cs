@@ -8,7 +8,7 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
 using com.garvilin.WeatherTyping.model.word;
-using com.garvilin.WeatherTyping.model.word.Words;
+using static com.garvilin.WeatherTyping.model.word.Words;
 using com.garvilin.WeatherTyping.plugin.input;
 using System.IO;
 using System.Text;

@@ -7,7 +7,6 @@ using com.garvilin.WeatherTyping.plugin.input;
 using com.garvilin.WeatherTyping.plugin.helper;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
-using com.garvilin.Common.Utility;
 
 namespace com.garvilin.WeatherTyping.model.input
 {
@@ -16,7 +15,7 @@ namespace com.garvilin.WeatherTyping.model.input
         public static void GetInputMethodList(List<string> filenames, List<int> indexMap)
         {
             var path = PathManager.GetWritePath();
-            var folder = new Folder(Path.Combine(path, ResourceManager.Instance.GetString("FolderInputMethod")));
+            var folder = new Folder(System.IO.Path.Combine(path, ResourceManager.Instance.GetString("FolderInputMethod")));
             var files = folder.ListFiles("*." + ResourceManager.Instance.GetString("InputMethodExt"));
 
             var folderInfo = new List<int>();
@@ -25,9 +24,9 @@ namespace com.garvilin.WeatherTyping.model.input
 
             foreach (var file in files)
             {
-                var pathCount = path.Split(new char[] { Path.DirectorySeparatorChar }).Count();
-                var distPath = file.Name.Split(new char[] { Path.DirectorySeparatorChar }).Where((x, index) => index > pathCount).ToArray();
-                string dirPath = Path.Combine(distPath);
+                var pathCount = path.Split(new char[] { System.IO.Path.DirectorySeparatorChar }).Count();
+                var distPath = file.Name.Split(new char[] { System.IO.Path.DirectorySeparatorChar }).Where((x, index) => index > pathCount).ToArray();
+                string dirPath = System.IO.Path.Combine(distPath);
                 filenames.Add(dirPath);
             }
         }

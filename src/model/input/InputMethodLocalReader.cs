@@ -7,7 +7,6 @@ using System.Diagnostics;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
-using com.garvilin.Common.Utility;
 using com.garvilin.WeatherTyping.plugin.input;
 using com.garvilin.WeatherTyping.plugin;
 using com.garvilin.WeatherTyping.plugin.helper;

@@ -10,6 +10,7 @@ using com.garvilin.WeatherTyping.plugin.input;
 using System;
 using System.IO;
 using System.Linq;
+using File = com.garvilin.Common.IO.File;
 namespace com.garvilin.WeatherTyping.model.input
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using com.garvilin.Common.Provider.Keyboard;
 using com.garvilin.WeatherTyping.plugin.input;
 namespace com.garvilin.WeatherTyping.model.input
 {

@@ -136,5 +136,10 @@ namespace com.garvilin.WeatherTyping.model.input
 		{Key.OemAttn, KeyCode.CAPITAL},
 		};
 
+		// Modifier keys, OR-ed onto the next key.
+		public const KeyCode Control = KeyCode.LCONTROL;
+		public const KeyCode Alt = KeyCode.LMENU;
+		public const KeyCode RightAlt = KeyCode.INHERIT;
+
 	}
 }

@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Xml.Linq;
+using com.garvilin.WeatherTyping.model.input;
+using com.garvilin.WeatherTyping.plugin.standard;
+using Xunit;
+
+namespace com.garvilin.WeatherTyping.Tests
+{
+	/// <summary>
+	/// 同梱の入力方式とキーボード（Garvilin System の署名付き）
+	/// </summary>
+	public class InputMethodDataTests
+	{
+		private static XElement Shipped(string name)
+		{
+			return XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resource", "InputMethod", name), LoadOptions.PreserveWhitespace);
+		}
+
+		// InputMethodFactory.LoadContent と同じ手順（プラグインはサンドボックスでなく直接作る）
+		private static InputMethod Load(XElement root)
+		{
+			var method = new InputMethodLocalReader(root).Read(false, null);
+			method.KeyFilter = new StandardKeyFilter();
+			method.InputFilter = method.InputFilterName == typeof(RomajiInputFilter).FullName ? (com.garvilin.WeatherTyping.plugin.input.IInputFilter)new RomajiInputFilter() : new EnglishInputFilter();
+			method.InputFilter.KeyMaps = method.InputFilterKeyMaps;
+			method.InputFilter.InitKeyMap();
+			return method;
+		}
+
+		[Theory]
+		[InlineData("QwertyEN.wtim", "weather", 7)]
+		[InlineData("QwertyJP.wtim", "しゃしん", 7)]
+		public void ShippedInputMethodVerifiesAndCountsAWord(string file, string word, int keys)
+		{
+			var method = Load(Shipped(file));
+			Assert.True(method.CheckInputMethod());
+			Assert.True(method.CheckSignature());
+			Assert.Equal(keys, method.CountAutomaton(method.InputFilter.ToAutomaton(word, null), method.InputFilter.CreateInputCustom()));
+		}
+
+		[Fact]
+		public void TamperedInputMethodFailsTheSignature()
+		{
+			var root = Shipped("QwertyJP.wtim");
+			root.Element("Weight").Value = "9.9";
+			Assert.False(Load(root).CheckSignature());
+		}
+
+		[Theory]
+		[InlineData("Keyboard106.wtkb", "106 キーボード")]
+		[InlineData("Keyboard101.wtkb", "101 Keyboard")]
+		public void ShippedKeyboardReadsAndVerifies(string file, string name)
+		{
+			var keyboard = new InputKeyboardLocalReader(Shipped(file)).Read(false, null);
+			Assert.Equal(name, keyboard.Name);
+			Assert.True(keyboard.CheckInputKeyboard());
+			Assert.True(keyboard.CheckSignature());
+		}
+	}
+}
