@@ -8,7 +8,6 @@ using com.garvilin.WeatherTyping.game;
 using com.garvilin.Common.Security;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Primitive;
-using com.garvilin.WeatherTyping.input;
 using System.IO;
 
 namespace com.garvilin.WeatherTyping.model {
@@ -179,14 +178,15 @@ namespace com.garvilin.WeatherTyping.model {
                 if (InputMethodAuthor == "Garvilin System" && InputMethodName == "Qwerty") {
                     InputMethodName = "QwertyJP";
                     // For these methods the first byte array holds the keyboard flag: missing,
-                    // empty or 0 means KB106, anything else KB101. KeyCustom is then emptied so
-                    // the flag is not kept as a key mapping.
+                    // empty or 0 means KB106, anything else KB101. The key mapping and the input
+                    // custom follow it.
                     if (KeyCustom == null || KeyCustom.Length == 0 || KeyCustom[0] == 0) {
                         InputKeyboardName = ResourceManager.Instance.GetString("KB106");
                     } else {
                         InputKeyboardName = ResourceManager.Instance.GetString("KB101");
                     }
-                    KeyCustom = new byte[0];
+                    KeyCustom = InputCustom;
+                    InputCustom = StreamHelper.GetBytes(reader);
                 } else if (InputMethodAuthor == "Garvilin System" && InputMethodName == "Dvorak") {
                     InputMethodName = "DvorakJP";
                     if (KeyCustom == null || KeyCustom.Length == 0 || KeyCustom[0] == 0) {
@@ -194,7 +194,8 @@ namespace com.garvilin.WeatherTyping.model {
                     } else {
                         InputKeyboardName = ResourceManager.Instance.GetString("KB101");
                     }
-                    KeyCustom = new byte[0];
+                    KeyCustom = InputCustom;
+                    InputCustom = StreamHelper.GetBytes(reader);
                 } else {
                     InputKeyboardName = ResourceManager.Instance.GetString("KB106");
                 }

@@ -5,36 +5,36 @@ using com.garvilin.Common.IO;
 
 namespace com.garvilin.Common.Net
 {
-    public class P2PMessageErrorFactory : P2PMessageFactory
-    {
-        public P2PMessage Create()
-        {
-            return new P2PMessageError();
-        }
-    }
+	public class P2PMessageErrorFactory : P2PMessageFactory
+	{
+		public P2PMessage Create()
+		{
+			return new P2PMessageError();
+		}
+	}
 
-    public class P2PMessageError : P2PMessage
-    {
-        public const int MessageType = 255;
+	public class P2PMessageError : P2PMessage
+	{
+		public const int MessageType = 255;
 
-        public string Message { get; set; }
-        public string Destination { get; set; }
+		public string Message { get; set; }
+		public string Destination { get; set; }
 
-        public override int GetMessageType()
-        {
-            return MessageType;
-        }
+		public override int GetMessageType()
+		{
+			return MessageType;
+		}
 
-        protected override void ToBinary(BinaryWriter writer)
-        {
-            StreamHelper.PutString(writer, Message);
-            StreamHelper.PutString(writer, Destination);
-        }
+		protected override void ToBinary(BinaryWriter writer)
+		{
+			StreamHelper.PutString(writer, Message);
+			StreamHelper.PutString(writer, Destination);
+		}
 
-        protected override void FromBinary(BinaryReader reader, int len)
-        {
-            Message = StreamHelper.GetString(reader);
-            Destination = StreamHelper.GetString(reader);
-        }
-    }
+		protected override void FromBinary(BinaryReader reader, int len)
+		{
+			Message = StreamHelper.GetString(reader);
+			Destination = StreamHelper.GetString(reader);
+		}
+	}
 }

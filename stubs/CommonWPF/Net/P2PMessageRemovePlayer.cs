@@ -4,29 +4,29 @@ using System.IO;
 
 namespace com.garvilin.Common.Net
 {
-    public class P2PMessageRemovePlayerFactory : P2PMessageFactory
-    {
-        public P2PMessage Create()
-        {
-            return new P2PMessageRemovePlayer();
-        }
-    }
+	public class P2PMessageRemovePlayerFactory : P2PMessageFactory
+	{
+		public P2PMessage Create()
+		{
+			return new P2PMessageRemovePlayer();
+		}
+	}
 
-    public class P2PMessageRemovePlayer : P2PMessage
-    {
-        public const int MessageType = 2;
+	public class P2PMessageRemovePlayer : P2PMessage
+	{
+		public const int MessageType = 2;
 
-        public override int GetMessageType()
-        {
-            return MessageType;
-        }
+		public override int GetMessageType()
+		{
+			return MessageType;
+		}
 
-        protected override void ToBinary(BinaryWriter writer)
-        {
-        }
+		protected override void ToBinary(BinaryWriter writer)
+		{
+		}
 
-        protected override void FromBinary(BinaryReader reader, int len)
-        {
-        }
-    }
+		protected override void FromBinary(BinaryReader reader, int len)
+		{
+		}
+	}
 }
