@@ -23,7 +23,7 @@ namespace com.garvilin.Common.UI
 			}
 			else
 			{
-				dispatcher.Invoke(action);
+				dispatcher.Invoke(DispatcherPriority.Normal, action);
 			}
 		}
 	}
