@@ -2,6 +2,7 @@ using com.garvilin.Common.App;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Net;
+using com.garvilin.Common.Net.HTTP;
 using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Sound;

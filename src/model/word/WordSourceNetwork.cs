@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using com.garvilin.Common.Net; 
 using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.game;
-using Words;
+using static com.garvilin.WeatherTyping.model.word.Words;
 using System.Resources;
 using com.garvilin.Common.Resource;
 using System.Threading.Tasks;
@@ -58,7 +58,7 @@ namespace com.garvilin.WeatherTyping.model.word
 				if (!_current.MoveNext())
 				{
 					// ないことはありえないはず。
-					throw new Exception(ResourceManager.Instance.GetString("ErrorMakeWord"));
+					throw new Exception(Common.Resource.ResourceManager.Instance.GetString("ErrorMakeWord"));
 				}
 			}
 
@@ -119,7 +119,7 @@ namespace com.garvilin.WeatherTyping.model.word
 			}
 			catch (Exception)
 			{
-				throw new Exception(ResourceManager.Instance.GetString("ErrorMakeWord"));
+				throw new Exception(Common.Resource.ResourceManager.Instance.GetString("ErrorMakeWord"));
 			}
 		}
 	}
