@@ -20,7 +20,6 @@ using com.garvilin.Common.Net;
 using com.garvilin.WeatherTyping.model;
 using com.garvilin.WeatherTyping.model.input;
 using com.garvilin.WeatherTyping.game;
-using com.garvilin.WeatherTyping.model.setting;
 
 namespace com.garvilin.WeatherTyping
 {

@@ -92,7 +92,7 @@ namespace com.garvilin.WeatherTyping.view {
                 // A key missing from FrameworkKeyMap still ends edit mode and is swallowed,
                 // leaving KeyCode unchanged.
                 if (VirtualKeyCode.FrameworkKeyMap.ContainsKey(e.Key)) {
-                    KeyCode = VirtualKeyCode.FrameworkKeyMap[e.Key];
+                    KeyCode = (WTKeyCode)VirtualKeyCode.FrameworkKeyMap[e.Key];
                 }
                 e.Handled = true;
             }

@@ -4,7 +4,6 @@ using System.Windows.Data;
 
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.viewmodel;
-using com.garvilin.WeatherTyping.model.stage;
 using com.garvilin.WeatherTyping.model.player;
 
 namespace com.garvilin.WeatherTyping.view {

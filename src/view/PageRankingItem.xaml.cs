@@ -10,7 +10,6 @@ using com.garvilin.WeatherTyping.model.ranking;
 using System.Windows.Media.Animation;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.Common.Log;
-using com.garvilin.Common.UI.LineChart;
 using com.garvilin.WeatherTyping.model.history;
 
 namespace com.garvilin.WeatherTyping.view
@@ -36,8 +35,8 @@ namespace com.garvilin.WeatherTyping.view
                 }
             }
         }
-        public ObservableCollection<ChartLine> SpeedLines { get; set; }
-        public ObservableCollection<ChartLine> AccuracyLines { get; set; }
+        public ObservableCollection<LineChart.ChartLine> SpeedLines { get; set; }
+        public ObservableCollection<LineChart.ChartLine> AccuracyLines { get; set; }
 
         /// <summary>
         /// Hides the base member with new, and this type implements INotifyPropertyChanged itself.
@@ -63,8 +62,8 @@ namespace com.garvilin.WeatherTyping.view
 
         private PageRankingItem(ISmartListItem item)
         {
-            SpeedLines = new ObservableCollection<ChartLine>();
-            AccuracyLines = new ObservableCollection<ChartLine>();
+            SpeedLines = new ObservableCollection<LineChart.ChartLine>();
+            AccuracyLines = new ObservableCollection<LineChart.ChartLine>();
 
             InitializeComponent();
             // Bindings inside the grid resolve against this page.

@@ -8,7 +8,6 @@ using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.model;
 using com.garvilin.WeatherTyping.model.history;
-using com.garvilin.WeatherTyping.util;
 using com.garvilin.Common.Log;
 
 namespace com.garvilin.WeatherTyping.view

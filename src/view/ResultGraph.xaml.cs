@@ -16,7 +16,6 @@ using com.garvilin.Common;
 using com.garvilin.Common.UI;
 using com.garvilin.WeatherTyping.model.history;
 using com.garvilin.WeatherTyping.model.player;
-using com.garvilin.WeatherTyping.model.stage;
 
 namespace com.garvilin.WeatherTyping.view {
     /// <summary>

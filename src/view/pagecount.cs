@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 
 using com.garvilin.Common.App;
-using com.garvilin.WeatherTyping.model.stage;
 using com.garvilin.WeatherTyping.game;
 
 namespace com.garvilin.WeatherTyping.view {

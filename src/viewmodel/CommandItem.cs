@@ -1,5 +1,4 @@
 using System.Windows;
-using com.garvilin.WeatherTyping.model.geo;
 using com.garvilin.WeatherTyping.view;
 using com.garvilin.WeatherTyping.model.word;
 using com.garvilin.WeatherTyping.game;

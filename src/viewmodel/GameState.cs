@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using com.garvilin.WeatherTyping.model.geo;
 using com.garvilin.WeatherTyping.view;
 using com.garvilin.WeatherTyping.model.word;
 using com.garvilin.WeatherTyping.game;
@@ -14,7 +13,6 @@ using System.Windows.Data;
 using System.Globalization;
 using com.garvilin.Common.Primitive;
 using System.Windows.Media.Imaging;
-using com.garvilin.Common.Controls;
 using com.garvilin.Common.Log;
 
 namespace com.garvilin.WeatherTyping.viewmodel

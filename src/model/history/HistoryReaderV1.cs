@@ -10,8 +10,6 @@ using com.garvilin.Common.IO;
 using com.garvilin.Common.Log;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.Security;
-using com.garvilin.WeatherTyping.system;
-using com.garvilin.WeatherTyping.model.setting;
 using com.garvilin.WeatherTyping.model.input;
 
 using File = com.garvilin.Common.IO.File;

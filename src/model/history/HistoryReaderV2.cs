@@ -15,6 +15,7 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using com.garvilin.WeatherTyping.game;
+using File = com.garvilin.Common.IO.File;
 
 
 namespace com.garvilin.WeatherTyping.model.history

@@ -34,7 +34,7 @@ namespace com.garvilin.WeatherTyping.model.history
                     // empty. The sort key is the local score, not the best score in the session.
                     var results = from c in
                                       ( from x in history.Results
-                                        select new { result = x, historyItem = x as HistoryItem } )
+                                        select new { result = x as HistoryItem, historyItem = x as HistoryItem } )
                                   where c.result.LocalScore != null
                                   orderby c.result.LocalScore.TotalPoint descending
                                   select new XElement("Result",

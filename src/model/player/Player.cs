@@ -14,7 +14,6 @@ using com.garvilin.WeatherTyping.model.word;
 using com.garvilin.WeatherTyping.plugin.helper;
 using com.garvilin.WeatherTyping.plugin.input;
 using com.garvilin.WeatherTyping.viewmodel;
-using com.garvilin.WeatherTyping.viewmodel.game;
 using Color = com.garvilin.Common.Primitive.Color;
 
 namespace com.garvilin.WeatherTyping.model.player

@@ -236,12 +236,13 @@ namespace com.garvilin.WeatherTyping.model.player
   }
   private InputAutomaton Input1(InputAutomaton current, IInputCustom custom, ref string s, out int c)
   {
-   int val;
-   s = CurrentInputMethod.InputFilter.FromAutomaton(current, current, CurrentInputCustom, out val,out c);
+   int val = 0;
+   c = 0;
+   s = CurrentInputMethod.InputFilter.FromAutomaton(current, current, CurrentInputCustom, ref val, ref c);
    if (!current.IsAccept())
    {
-    bool isBeepSoundRequired;
-    current = current.Input(c, out isBeepSoundRequired, null);
+    bool isBeepSoundRequired = false;
+    current = current.Input(c, ref isBeepSoundRequired, null);
    }
    return current;
   }
