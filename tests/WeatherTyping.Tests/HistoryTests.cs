@@ -14,7 +14,6 @@ namespace com.garvilin.WeatherTyping.Tests
 	/// <summary>
 	/// 履歴の保存と読み込み（点数、チェック値）
 	/// </summary>
-	[Collection("Static state")]
 	public class HistoryTests : IDisposable
 	{
 		private readonly string _dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

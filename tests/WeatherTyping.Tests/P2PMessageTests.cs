@@ -17,18 +17,8 @@ using Xunit;
 namespace com.garvilin.WeatherTyping.Tests
 {
 	/// <summary>
-	/// Tests that set static state (ApplicationVersion.Instance, PathManager.WritePath,
-	/// P2PMessageBuilder factories, resource loaders) join this collection and never run in parallel.
-	/// </summary>
-	[CollectionDefinition("Global state", DisableParallelization = true)]
-	public class GlobalStateCollection
-	{
-	}
-
-	/// <summary>
 	/// P2P messages of the program and replay files
 	/// </summary>
-	[Collection("Global state")]
 	public class P2PMessageTests : IDisposable
 	{
 		static P2PMessageTests()

@@ -13,7 +13,6 @@ namespace com.garvilin.WeatherTyping.Tests
 	/// <summary>
 	/// 単語リスト（同梱の V2 XML と旧形式 V1 テキスト）の読み込み
 	/// </summary>
-	[Collection("Static state")]
 	public class WordSourceTests : IDisposable
 	{
 		private readonly string _dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
