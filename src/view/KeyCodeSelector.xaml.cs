@@ -31,7 +31,16 @@ namespace com.garvilin.WeatherTyping.view {
         }
 
         public static readonly DependencyProperty KeyCodeProperty =
-            DependencyProperty.Register("KeyCode", typeof(WTKeyCode), typeof(KeyCodeSelector), new PropertyMetadata(WTKeyCode.None));
+            DependencyProperty.Register("KeyCode", typeof(WTKeyCode), typeof(KeyCodeSelector), new PropertyMetadata(WTKeyCode.None, OnKeyCodeChanged));
+
+        /// <summary>
+        /// KeyCodeDisplay is computed rather than stored, so bindings refresh it only when this
+        /// event is raised: on every change, whether from the key pressed or from a binding.
+        /// </summary>
+        private static void OnKeyCodeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            KeyCodeSelector selector = (KeyCodeSelector)d;
+            selector.PropertyChanged?.Invoke(selector, new PropertyChangedEventArgs("KeyCodeDisplay"));
+        }
 
         /// <summary>
         /// While the toggle is checked it shows the edit-prompt string instead of the key name; an
@@ -50,12 +59,7 @@ namespace com.garvilin.WeatherTyping.view {
 
         public WTKeyCode KeyCode {
             get { return (WTKeyCode)GetValue(KeyCodeProperty); }
-            set {
-                SetValue(KeyCodeProperty, value);
-                // KeyCodeDisplay is computed rather than stored, so bindings refresh it only when
-                // this event is raised.
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("KeyCodeDisplay"));
-            }
+            set { SetValue(KeyCodeProperty, value); }
         }
 
         private void OnToggle(object sender, RoutedEventArgs e) {

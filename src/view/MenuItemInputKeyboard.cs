@@ -36,7 +36,20 @@ namespace com.garvilin.WeatherTyping.view {
             }
         }
 
-        public InputKeyboard SelectedInputKeyboard { get; set; }
+        private InputKeyboard _selectedInputKeyboard;
+
+        /// <summary>
+        /// Announced, so the combo box follows the keyboard restored for a newly chosen input method.
+        /// </summary>
+        public InputKeyboard SelectedInputKeyboard {
+            get {
+                return _selectedInputKeyboard;
+            }
+            set {
+                _selectedInputKeyboard = value;
+                CallPropertyChanged("SelectedInputKeyboard");
+            }
+        }
 
         public ObservableCollection<KeyCustom> KeyCustoms { get; set; }
 

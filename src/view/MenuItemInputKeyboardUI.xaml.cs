@@ -148,6 +148,9 @@ namespace com.garvilin.WeatherTyping.view {
 
                 // Set keyboard description
                 menuItem.Description = description;
+
+                // Forwarded only after Description is set, as the input method item does.
+                if (menuItem.InputKeyboardChanged != null) { menuItem.InputKeyboardChanged(sender, e); }
             }
         }
 

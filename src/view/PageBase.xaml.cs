@@ -2,6 +2,7 @@ namespace com.garvilin.WeatherTyping.view
 {
     using System.IO;
     using System.Windows.Controls;
+    using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using com.garvilin.Common.IO;
     using com.garvilin.Common.Resource;
@@ -21,6 +22,14 @@ namespace com.garvilin.WeatherTyping.view
                         PathManager.GetWritePath(),
                         ResourceManager.Instance.GetString("FolderImage"),
                         "back.png")));
+
+        /// <summary>
+        /// Every page is drawn over the back ground image.
+        /// </summary>
+        public PageBase()
+        {
+            Background = new ImageBrush(PageBack);
+        }
 
         /// <summary>
         /// Back ground image.

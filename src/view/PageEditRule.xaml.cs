@@ -60,7 +60,18 @@ namespace com.garvilin.WeatherTyping.view
             }
         }
 
-        public ObservableCollection<MenuItemBase> Items { get; set; }
+        /// <summary>
+        /// Init sets this after an await, so the change is announced for the list to show it.
+        /// </summary>
+        public ObservableCollection<MenuItemBase> Items
+        {
+            get { return _items; }
+            set
+            {
+                _items = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Items"));
+            }
+        }
         public string Description
         {
             get { return _description; }
@@ -165,6 +176,14 @@ namespace com.garvilin.WeatherTyping.view
 
         private string _description = "";
 
+        private ObservableCollection<MenuItemBase> _items;
+
+        /// <summary>
+        /// Init in progress; OnPageLoaded waits for it, because the filter needs Items and StartP2P
+        /// needs the client that Init creates.
+        /// </summary>
+        private Task _init;
+
         //単語
         private ObservableCollection<MenuItemComboBox.Item> _words = new ObservableCollection<MenuItemComboBox.Item>();
 
@@ -224,10 +243,10 @@ namespace com.garvilin.WeatherTyping.view
         {
             InitializeComponent();
             DataContext = this;
-            Init();
+            _init = Init();
         }
 
-        private async void Init()
+        private async Task Init()
         {
             // Items is assigned only after this await, so when ReadHistory does not finish at once
             // the constructor returns and the page is shown while Items is still null.
@@ -569,8 +588,9 @@ namespace com.garvilin.WeatherTyping.view
             WeatherTypingApplication.Instance.InitP2P();
         }
 
-        public void OnPageLoaded(object sender, RoutedEventArgs e)
+        public async void OnPageLoaded(object sender, RoutedEventArgs e)
         {
+            await _init;
             UpdateFilter();
             //対戦
             WeatherTypingApplication.Instance.ChangePlayer += () =>

@@ -53,7 +53,6 @@ namespace com.garvilin.WeatherTyping.view
 		private PagePreference()
 		{
 			InitializeComponent();
-			DataContext = this;
 
 			// sizeの反映
 			WeatherTypingConfig.Instance.SizeManager.SplitterInit(Preference);
@@ -85,6 +84,8 @@ namespace com.garvilin.WeatherTyping.view
 					Text = selected.Name,
 				});
 			}
+			// PreferenceMenus は変更通知しないので、作り終えてから結び付ける
+			DataContext = this;
 		}
 
 		#region Event
@@ -138,8 +139,8 @@ namespace com.garvilin.WeatherTyping.view
 		{
 			MenuItemBase item = _preferenceItems.SelectedItem as MenuItemBase;
 			// The menu item's text comes first, and the chosen option's text is added on a new
-			// line.
-			Description = item.Description;
+			// line. A combo box set by its binding calls this before any row is selected.
+			Description = item?.Description;
 
 			if (item is MenuItemComboBox && (item as MenuItemComboBox).Selected != null)
 			{

@@ -155,20 +155,20 @@ namespace com.garvilin.WeatherTyping.view
     }
 
     /// <summary>
-    /// Menus is an auto property that raises no change notice, so it must be filled here before any
-    /// later rebinding relies on it.
+    /// Menus is an auto property that raises no change notice, so it is filled before DataContext is
+    /// set, and the first menu is selected after that.
     /// </summary>
     private PageRanking() : base()
     {
       InitializeComponent();
-      this.DataContext = this;
-      _menu.SelectedIndex = 0;
 
       Menus = new ObservableCollection<RankingItem>
             {
                new RankingItem { Name = ResourceManager.Instance.GetString("RankingMenuLocal"), Page = PageRankingLocal.Instance() },
                new RankingItem { Name = ResourceManager.Instance.GetString("RankingMenuWeb"), Page = PageRankingWeb.Instance() }               
             };
+      this.DataContext = this;
+      _menu.SelectedIndex = 0;
     }
 
     /// <summary>

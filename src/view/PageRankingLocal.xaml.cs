@@ -662,6 +662,12 @@ namespace com.garvilin.WeatherTyping.view
                 Init();
                 _init = true;
             }
+            // Shown again: the history may have been read again or added to since, so the ranks
+            // are counted anew.
+            else
+            {
+                UpdateRank();
+            }
         }
 
         /// <summary>
