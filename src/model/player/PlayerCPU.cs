@@ -166,14 +166,15 @@ namespace com.garvilin.WeatherTyping.model.player
    _typed += newtype;
    int key;
    string dummy = "";
+   InputAutomaton current = _current;
    for (int i = 0; i < newtype; i++)
    {
-    if (_current != null)
+    if (current != null)
     {
-     if (!IsAccept())
+     if (!IsAccept() && !current.IsAccept())
      {
       CommandItem.Result result = CommandItem.Result.Ok;
-      if (Input1(_current, CurrentInputCustom, ref dummy, out key).IsAccept())
+      if ((current = Input1(current, CurrentInputCustom, ref dummy, out key)).IsAccept())
       {
        EndTime = Common.App.ApplicationBase.CurrentTime;
        result = CommandItem.Result.Accept;
