@@ -384,7 +384,7 @@ namespace com.garvilin.WeatherTyping.model.input
                                     LogWriter.Instance.StackTrace(se);
                                     // Security failures are rethrown instead of being recorded as
                                     // a null weight, so they abort the whole calculation.
-                                    throw new Exception(ResourceManager.Instance.GetString("ErrorPluginSecurity") + "\n" + se.Message);
+                                    throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginSecurity"), Name) + "\n" + se.Message);
                                 }
                                 catch (System.Exception e)
                                 {
