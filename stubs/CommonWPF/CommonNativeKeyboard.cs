@@ -104,7 +104,7 @@ namespace com.garvilin.Common
 		/// <summary>
 		/// キーの押下/解放を記録する (dikCode は DIK_* のキーコード)
 		/// </summary>
-		public static void PostKey(int dikCode, bool down, int timestamp)
+		internal static void PostKey(int dikCode, bool down, int timestamp)
 		{
 			lock (_keyLock)
 			{

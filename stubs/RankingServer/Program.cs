@@ -184,7 +184,7 @@ namespace RankingServer {
 		}
 
 		/// <summary>
-		/// offset, limit (-1 = all) and order ("Field [asc|desc]", Field one of TotalPoint, Words, Date).
+		/// offset, limit (-1 = all) and order ("TotalPoint [asc|desc]").
 		/// </summary>
 		private static Response GetRankings(string query) {
 			var values = new Dictionary<string, string>();
@@ -195,15 +195,10 @@ namespace RankingServer {
 			}
 			int offset = values.TryGetValue("offset", out string o) ? int.Parse(o) : 0;
 			int limit = values.TryGetValue("limit", out string l) ? int.Parse(l) : -1;
-			string[] order = (values.TryGetValue("order", out string s) ? s : "TotalPoint desc").Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			Func<Ranking, IComparable> key;
-			switch (order.Length > 0 ? order[0] : "") {
-				case "TotalPoint": key = r => r.TotalPoint; break;
-				case "Words": key = r => r.Words; break;
-				case "Date": key = r => r.Date; break;
-				default: return new Response(400, "text/plain; charset=utf-8", "unknown order");
-			}
-			bool desc = order.Length > 1 && order[1].Equals("desc", StringComparison.OrdinalIgnoreCase);
+			// the program asks only for "TotalPoint desc"
+			string order = values.TryGetValue("order", out string s) ? s : "TotalPoint desc";
+			Func<Ranking, int> key = r => r.TotalPoint;
+			bool desc = order.EndsWith(" desc", StringComparison.OrdinalIgnoreCase);
 
 			XElement root;
 			lock (_lock) {
