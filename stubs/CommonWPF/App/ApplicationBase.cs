@@ -1,5 +1,5 @@
 // Stand-in for the maker's library (com.garvilin.Common.App.ApplicationBase): a frame loop on a
-// background thread that calls Exec with the frames due, about fifty times a second.
+// background thread that calls Exec with the frames due, about fifty times a second at FPSRate 0 or 1.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -27,7 +27,7 @@ namespace com.garvilin.Common.App
 		}
 
 		/// <summary>
-		/// 再生速度 (プログラム側が読む値)
+		/// 再生速度: 1より大きければその倍、負なら1/-FPSRateの数だけ1秒のフレームを回す
 		/// </summary>
 		public int FPSRate { get; set; }
 
@@ -74,15 +74,15 @@ namespace com.garvilin.Common.App
 
 		private void Run(object loop)
 		{
-			long start = CurrentTime;
-			long done = 0;
+			long next = CurrentTime + FrameTime;
 			while (_loop == loop)
 			{
-				long due = (CurrentTime - start) / FrameTime;
-				if (due > done)
+				int frametime = FPSRate > 1 ? FrameTime / FPSRate : FPSRate < 0 ? FrameTime * -FPSRate : FrameTime;
+				long now = CurrentTime;
+				if (now >= next)
 				{
-					int frames = (int)(due - done);
-					done = due;
+					int frames = (int)((now - next) / frametime) + 1;
+					next += frames * frametime;
 					try
 					{
 						Exec(frames);
@@ -92,7 +92,7 @@ namespace com.garvilin.Common.App
 						LogWriter.Instance.Out("ApplicationBase:Exec:" + e.Message, LogWriter.LogLevel.FatalError);
 					}
 				}
-				Thread.Sleep(Math.Max(1, (int)((done + 1) * FrameTime - (CurrentTime - start))));
+				Thread.Sleep(Math.Max(1, (int)(next - CurrentTime)));
 			}
 		}
 

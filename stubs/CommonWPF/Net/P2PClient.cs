@@ -217,6 +217,8 @@ namespace com.garvilin.Common.Net
 				if (!link.Closed)
 				{
 					link.Closed = true;
+					// Without the relay, the client's own messages come back to it as in local mode.
+					Connection = ConnectionType.Local;
 					OnDisconnectP2P?.Invoke();
 				}
 			});
