@@ -248,8 +248,7 @@ namespace com.garvilin.WeatherTyping.view
 
         private async Task Init()
         {
-            // Items is assigned only after this await, so when ReadHistory does not finish at once
-            // the constructor returns and the page is shown while Items is still null.
+            // Items is assigned only after this await; OnPageLoaded awaits _init before it uses them.
             await WeatherTypingApplication.Instance.ReadHistory();
 
             //座席

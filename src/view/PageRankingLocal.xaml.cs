@@ -532,8 +532,7 @@ namespace com.garvilin.WeatherTyping.view
             {
                 (items as HistoryItem).Comment = newComment;
             }
-            // The history is only written when an undo entry is pushed. An undo or redo of a
-            // comment changes the item but does not save it by itself.
+            // An edit pushes an undo entry; undo and redo of a comment only save it.
             if (pushundo)
             {
                 _undoInfo.Push(new EditInfo
@@ -543,9 +542,9 @@ namespace com.garvilin.WeatherTyping.view
                     OldComment = oldComment,
                     NewComment = newComment
                 });
-                // 反映
-                await WeatherTypingApplication.Instance.WriteHistory();
             }
+            // 反映
+            await WeatherTypingApplication.Instance.WriteHistory();
         }
 
         private async void AddScore(IEnumerable<ISmartListItem> items, bool pushundo, string sourceDir = null)

@@ -207,6 +207,8 @@ namespace com.garvilin.WeatherTyping.view
           WeatherTypingApplication.Instance.Navigate(editRule);
         } else
         {
+          // As the rule page's Back does, the mode is reset so the ranking page saves its edits.
+          WeatherTypingApplication.Instance.SetGameMode(WeatherTypingApplication.GameMode.None);
           WeatherTypingApplication.Instance.Navigate(PageRanking.Instance());
         }
       }
