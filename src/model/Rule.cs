@@ -8,8 +8,10 @@ namespace com.garvilin.WeatherTyping.model {
         public enum WinAllType {
             TotalPoint = 0, // 得点優先
             Word = 1,       // 単語単位
-            None = TotalPoint, Next = TotalPoint, Mistake = TotalPoint,
-            All = Word
+            None = TotalPoint,    // TotalPoint の別名
+            Next = TotalPoint,    // TotalPoint の別名
+            Mistake = TotalPoint, // TotalPoint の別名
+            All = Word            // Word の別名
         }
 
         public Rule.WinAllType WinAll { get; set; }

@@ -10,6 +10,7 @@ using com.garvilin.WeatherTyping.model.ranking;
 using System.Windows.Media.Animation;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.Common.Log;
+using static com.garvilin.Common.UI.LineChart;
 using com.garvilin.WeatherTyping.model.history;
 
 namespace com.garvilin.WeatherTyping.view
@@ -35,8 +36,8 @@ namespace com.garvilin.WeatherTyping.view
                 }
             }
         }
-        public ObservableCollection<LineChart.ChartLine> SpeedLines { get; set; }
-        public ObservableCollection<LineChart.ChartLine> AccuracyLines { get; set; }
+        public ObservableCollection<ChartLine> SpeedLines { get; set; }
+        public ObservableCollection<ChartLine> AccuracyLines { get; set; }
 
         /// <summary>
         /// Hides the base member with new, and this type implements INotifyPropertyChanged itself.
@@ -62,8 +63,8 @@ namespace com.garvilin.WeatherTyping.view
 
         private PageRankingItem(ISmartListItem item)
         {
-            SpeedLines = new ObservableCollection<LineChart.ChartLine>();
-            AccuracyLines = new ObservableCollection<LineChart.ChartLine>();
+            SpeedLines = new ObservableCollection<ChartLine>();
+            AccuracyLines = new ObservableCollection<ChartLine>();
 
             InitializeComponent();
             // Bindings inside the grid resolve against this page.

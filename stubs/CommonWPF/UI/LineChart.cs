@@ -24,10 +24,8 @@ namespace com.garvilin.Common.UI
 		{
 			public ChartLine(LineChart owner)
 			{
-				Owner = owner;
 			}
 
-			public LineChart Owner { get; private set; }
 			public List<Point?> Points { get; set; }
 			public List<string> Labels { get; set; }
 			public Brush PointBrush { get; set; }

@@ -20,7 +20,7 @@ namespace com.garvilin.Common.UI
 {
 	/// <summary>
 	/// Shows ItemsSource in the columns given to Init. DefaultSort (a property path) sorts the rows,
-	/// highest first. A column on "Rank" whose rows have no Rank property shows the row's rank:
+	/// highest first. A column on "Rank" shows the row's rank:
 	/// its place in the list, rows with the same DefaultSort value sharing one.
 	/// After Init, once laid out, InitCallback and then UpdateCallback are raised; UpdateCallback
 	/// again after a column width changed.
@@ -409,7 +409,7 @@ namespace com.garvilin.Common.UI
 		}
 
 		/// <summary>
-		/// The row's own Rank property if it has one, else the rank the list computed.
+		/// The rank the list computed for the row.
 		/// </summary>
 		private sealed class RankConverter : IMultiValueConverter
 		{
@@ -426,11 +426,6 @@ namespace com.garvilin.Common.UI
 				if (item == null || item == DependencyProperty.UnsetValue)
 				{
 					return "";
-				}
-				PropertyInfo property = item.GetType().GetProperty("Rank", BindingFlags.Public | BindingFlags.Instance);
-				if (property != null)
-				{
-					return System.Convert.ToString(property.GetValue(item, null), culture);
 				}
 				int rank;
 				return _owner != null && _owner._ranks.TryGetValue(item, out rank) ? rank.ToString(culture) : "";

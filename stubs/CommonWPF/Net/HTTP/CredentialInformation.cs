@@ -2,8 +2,10 @@
 // that HTTP sends and that the program's proxy dialog fills in.
 using System.Security;
 
-namespace com.garvilin.Common.Net.HTTP {
-	public class CredentialInformation {
+namespace com.garvilin.Common.Net.HTTP
+{
+	public class CredentialInformation
+	{
 		/// <summary>
 		/// Proxy user name. Empty means no credential is sent.
 		/// </summary>

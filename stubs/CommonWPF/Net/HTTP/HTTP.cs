@@ -6,8 +6,10 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace com.garvilin.Common.Net.HTTP {
-	public class HTTP {
+namespace com.garvilin.Common.Net.HTTP
+{
+	public class HTTP
+	{
 		/// <summary>
 		/// Asks the user for proxy credentials and writes them into the credential.
 		/// </summary>
@@ -38,7 +40,8 @@ namespace com.garvilin.Common.Net.HTTP {
 
 		public string Message { get; private set; }
 
-		public HTTP() {
+		public HTTP()
+		{
 			Credential = new CredentialInformation();
 			Init();
 		}
@@ -46,7 +49,8 @@ namespace com.garvilin.Common.Net.HTTP {
 		/// <summary>
 		/// Clears the state of one request. Credential and OnAuthorize stay.
 		/// </summary>
-		public void Init() {
+		public void Init()
+		{
 			Accept = null;
 			ContentType = null;
 			ReqData = null;
@@ -60,63 +64,83 @@ namespace com.garvilin.Common.Net.HTTP {
 		/// sent again with the credential while it returns true.
 		/// </summary>
 		/// <returns>True only on a 2xx answer.</returns>
-		public async Task<bool> Execute(string url, string method) {
-			while (true) {
+		public async Task<bool> Execute(string url, string method)
+		{
+			while (true)
+			{
 				ResData = null;
 				Code = 0;
 				Message = null;
 				HttpWebResponse response = null;
-				try {
+				try
+				{
 					var request = (HttpWebRequest)WebRequest.Create(url);
 					request.Method = method;
 					IWebProxy proxy = WebRequest.GetSystemWebProxy();
-					if (!string.IsNullOrEmpty(Credential.ID)) {
+					if (!string.IsNullOrEmpty(Credential.ID))
+					{
 						proxy.Credentials = new NetworkCredential(Credential.ID, Credential.Password);
 					}
 					request.Proxy = proxy;
-					if (Accept != null) {
+					if (Accept != null)
+					{
 						request.Accept = Accept;
 					}
-					if (ContentType != null) {
+					if (ContentType != null)
+					{
 						request.ContentType = ContentType;
 					}
-					if (ReqData != null) {
+					if (ReqData != null)
+					{
 						byte[] body = Encoding.UTF8.GetBytes(ReqData);
 						request.ContentLength = body.Length;
-						using (Stream stream = await request.GetRequestStreamAsync()) {
+						using (Stream stream = await request.GetRequestStreamAsync())
+						{
 							await stream.WriteAsync(body, 0, body.Length);
 						}
 					}
 					response = (HttpWebResponse)await request.GetResponseAsync();
-				} catch (WebException e) {
+				}
+				catch (WebException e)
+				{
 					response = e.Response as HttpWebResponse;
-					if (response == null) {
+					if (response == null)
+					{
 						Message = e.Message;
 						return false;
 					}
 				}
 
-				using (response) {
+				using (response)
+				{
 					Code = (int)response.StatusCode;
 					Message = Code + " " + response.StatusDescription;
-					using (var reader = new StreamReader(response.GetResponseStream(), GetEncoding(response.ContentType))) {
+					using (var reader = new StreamReader(response.GetResponseStream(), GetEncoding(response.ContentType)))
+					{
 						ResData = await reader.ReadToEndAsync();
 					}
 				}
-				if (Code == 407 && OnAuthorize != null && await OnAuthorize(Message, Credential)) {
+				if (Code == 407 && OnAuthorize != null && await OnAuthorize(Message, Credential))
+				{
 					continue;
 				}
 				return Code >= 200 && Code < 300;
 			}
 		}
 
-		private static Encoding GetEncoding(string contentType) {
-			foreach (string part in (contentType ?? "").Split(';')) {
+		private static Encoding GetEncoding(string contentType)
+		{
+			foreach (string part in (contentType ?? "").Split(';'))
+			{
 				string p = part.Trim();
-				if (p.StartsWith("charset=", StringComparison.OrdinalIgnoreCase)) {
-					try {
+				if (p.StartsWith("charset=", StringComparison.OrdinalIgnoreCase))
+				{
+					try
+					{
 						return Encoding.GetEncoding(p.Substring(8).Trim('"', ' '));
-					} catch (ArgumentException) {
+					}
+					catch (ArgumentException)
+					{
 						break;
 					}
 				}
