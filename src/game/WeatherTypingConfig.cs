@@ -686,6 +686,11 @@ namespace com.garvilin.WeatherTyping.game
       foreach (InputMethod im in InputMethodFactory.InputMethods)
       {
         InputMethodFactory.LoadContent(im);
+        // 読み込めなかった入力方式（モジュールなし、署名エラー）はフィルタがないので設定しない
+        if (!im.IsLoaded)
+        {
+          continue;
+        }
 
         //
         // ユーザが選択済みの場合は、自分の入力方式と配列を設定

@@ -106,7 +106,7 @@ namespace com.garvilin.WeatherTyping.model {
         protected override void FromBinary(BinaryReader reader, int len) {
             Frame = StreamHelper.GetInt(reader);
             Time = StreamHelper.GetInt(reader);
-            TimeDelta = StreamHelper.GetShort(reader);
+            TimeDelta = (short)StreamHelper.GetShort(reader);
             Composite = StreamHelper.GetShort(reader);
             ushort n = StreamHelper.GetShort(reader);
 

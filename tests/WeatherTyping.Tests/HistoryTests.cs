@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using com.garvilin.Common.IO;
@@ -48,24 +49,34 @@ namespace com.garvilin.WeatherTyping.Tests
 		[Fact]
 		public async System.Threading.Tasks.Task WrittenSessionReadsBackAndATamperedOneIsDropped()
 		{
-			var history = new History();
-			var kept = Session(history, "honest");
-			var cheat = Session(history, "cheat");
-			((HistoryItem.PlayerScore)cheat.PlayerScores[0]).TotalPoint = 99999;
-			var file = new com.garvilin.Common.IO.File(Path.Combine(_dir, "History.dat"));
-			await new HistoryWriterFactory().CreateHistoryWriter(file).Write(history, file);
+			// 重みの小数点がコンマになる文化でも読み戻せる
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				var history = new History();
+				var kept = Session(history, "honest");
+				var cheat = Session(history, "cheat");
+				((HistoryItem.PlayerScore)cheat.PlayerScores[0]).TotalPoint = 99999;
+				var file = new com.garvilin.Common.IO.File(Path.Combine(_dir, "History.dat"));
+				await new HistoryWriterFactory().CreateHistoryWriter(file).Write(history, file);
 
-			var read = new History();
-			await new HistoryReaderFactory().CreateHistoryReader(file).Read(read, file);
+				var read = new History();
+				await new HistoryReaderFactory().CreateHistoryReader(file).Read(read, file);
 
-			var item = (HistoryItem)Assert.Single(read.Results);
-			var score = item.LocalScore;
-			// 20000 * 90 を 10/30 語で縮め、重み 1.5 を掛けて SPEED_ADJUST で割る
-			Assert.Equal(9000, score.TotalPoint);
-			Assert.Equal(kept.Check, item.Check);
-			Assert.Equal(new object[] { "honest", "010203", 200, 90, 10, "QwertyEN", 1.5 }, new object[] { score.Name, score.Color.ToString(), score.SpeedDisplay, score.Accuracy, score.Complete, score.InputMethodName, score.InputMethodWeight["en-US"] });
-			Assert.Equal(new int?[] { 100, null }, score.SpeedHistory);
-			Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), item.Date);
+				var item = (HistoryItem)Assert.Single(read.Results);
+				var score = item.LocalScore;
+				// 20000 * 90 を 10/30 語で縮め、重み 1.5 を掛けて SPEED_ADJUST で割る
+				Assert.Equal(9000, score.TotalPoint);
+				Assert.Equal(kept.Check, item.Check);
+				Assert.Equal(new object[] { "honest", "010203", 200, 90, 10, "QwertyEN", 1.5 }, new object[] { score.Name, score.Color.ToString(), score.SpeedDisplay, score.Accuracy, score.Complete, score.InputMethodName, score.InputMethodWeight["en-US"] });
+				Assert.Equal(new int?[] { 100, null }, score.SpeedHistory);
+				Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9), item.Date);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -69,14 +69,14 @@ namespace com.garvilin.WeatherTyping.Tests
 		public void EachMessageTypeReadsBackEqualAt405()
 		{
 			var read = RoundTrip(
-				new P2PMessageAction() { PlayerID = "p1", Frame = 7, Time = 1000, TimeDelta = 16, Composite = 1, Input = new List<int>() { 200, 2272 }, InputString = "かa", Position = 1 },
+				new P2PMessageAction() { PlayerID = "p1", Frame = 7, Time = 1000, TimeDelta = -16, Composite = 1, Input = new List<int>() { 200, 2272 }, InputString = "かa", Position = 1 },
 				new P2PMessageWord() { PlayerID = "p2", Kanji = "漢字", Hira = "かんじ", Language = "English" },
 				new P2PMessageGameInfo() { PlayerID = "p1", Version = 405, WordAuthor = "au", WordName = "wn", Host = true, Rule = new List<int>() { 5, 6 } },
 				PlayerInfo("QwertyJP", "101 Keyboard"));
 
 			Assert.Equal(new[] { "p1", "p2", "p1", "p1" }, read.Select(x => x.PlayerID));
 			var action = (P2PMessageAction)read[0];
-			Assert.Equal(new object[] { 7, 1000, 16, 1, "かa", 1 }, new object[] { action.Frame, action.Time, action.TimeDelta, action.Composite, action.InputString, action.Position });
+			Assert.Equal(new object[] { 7, 1000, -16, 1, "かa", 1 }, new object[] { action.Frame, action.Time, action.TimeDelta, action.Composite, action.InputString, action.Position });
 			Assert.Equal(new[] { 200, 2272 }, action.Input);
 			var word = (P2PMessageWord)read[1];
 			Assert.Equal(new[] { "漢字", "かんじ", "English" }, new[] { word.Kanji, word.Hira, word.Language });

@@ -112,5 +112,17 @@ namespace com.garvilin.WeatherTyping.Tests
 			Assert.True(cpu.IsAccept());
 			Assert.Equal(new[] { 7, 0 }, new[] { cpu.InputType, cpu.Miss });
 		}
+	
+		[Fact]
+		public void RemotePlayerTakesItsFirstWordBeforeAnyPosition()
+		{
+			var method = Load("QwertyJP.wtim");
+			var remote = new PlayerRemote();
+			remote.InitInputMethod(method, method.KeyFilter.CreateKeyCustom(), method.InputFilter.CreateInputCustom(), null);
+			// 相手の最初のアクションは入力文字列だけを運ぶ（位置は相手の表示が決まってから）
+			Receive(remote, new P2PMessageAction() { Input = new List<int>(), InputString = "" });
+			remote.SetWord("ja-JP", "雨", "あめ");
+			Assert.Equal(new[] { "", "" }, new[] { remote.TypedString, remote.ToTypeString });
+		}
 	}
 }

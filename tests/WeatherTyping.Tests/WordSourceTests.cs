@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using com.garvilin.Common.IO;
 using com.garvilin.Common.Resource;
+using com.garvilin.Common.Security;
 using com.garvilin.WeatherTyping.model.word;
 using Xunit;
 
@@ -83,6 +85,20 @@ namespace com.garvilin.WeatherTyping.Tests
 
 			var corrupt = Write("corrupt.txt", "雨\nあめ\n晴れ\n");
 			Assert.Equal(string.Format(ResourceManager.Instance.GetString("ErrorWordCorrupt"), corrupt, 3), Refused(corrupt).Message);
+		}
+	
+		// 読み順に並んでいない語も、保存した並びで署名される
+		[Fact]
+		public void SavedListVerifiesWithItsAuthorsKey()
+		{
+			var source = new WordSourceFactory().CreateWordSource(Write("weather.txt", "晴れ\nはれ\n雨\nあめ\n"), false);
+			var key = new Signature(new RSACryptoServiceProvider(1024).ToXmlString(true));
+			var path = Path.Combine(_dir, "weather.xml");
+			new WordSourceLocalWriterV2File(new com.garvilin.Common.IO.File(path)).Write(source, key);
+
+			var read = (WordSourceLocal)new WordSourceFactory().CreateWordSource(path, false);
+			Assert.Equal(new[] { "あめ", "はれ" }, read.Words[0].Cast<Words.Word>().Select(w => w.Hira));
+			Assert.True(key.Verify(read.GetBinary(), read.Signature));
 		}
 	}
 }

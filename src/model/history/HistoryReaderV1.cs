@@ -18,7 +18,7 @@ namespace com.garvilin.WeatherTyping.model.history
 {
 	public class HistoryReaderV1 : IHistoryReader
 	{
-		private static readonly int COLUMNS = 9;
+		private static readonly int COLUMNS = 10;
 		public static readonly int RANK_DISPLAY = 50;
 
 		public class ResultV1

@@ -178,7 +178,7 @@ namespace com.garvilin.WeatherTyping.model.history
             // "-2.4".
             return weight.Select(w => new XElement("Weight", 
                     new XAttribute("Language", w.Key),
-                    string.Format("{0:0.0}", Math.Floor(w.Value.Value * 10) / 10)));
+                    string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", Math.Floor(w.Value.Value * 10) / 10)));
         }
 
     }

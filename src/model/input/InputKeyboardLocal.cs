@@ -32,9 +32,9 @@ namespace com.garvilin.WeatherTyping.model.input
     {
      if (kt.KeyCode != WTKeyCode.Nop)
      {
-      sb.Append(string.Format("{0:0.0} ", kt.Margin));
-      sb.Append(string.Format("{0:0.0} ", kt.Width));
-      sb.Append(string.Format("{0:0.0} ", kt.Height));
+      sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} ", kt.Margin));
+      sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} ", kt.Width));
+      sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} ", kt.Height));
       sb.Append((int)kt.KeyCode + " ");
       sb.Append(", ");
      }

@@ -50,9 +50,9 @@ namespace com.garvilin.WeatherTyping.model.input
                                     from keyTop in  line.KeyTops.Where(x => (x.KeyCode != WTKeyCode.None))
                                     select new XElement("KeyTop",
                                         new XElement("KeyCode", keyTop.KeyCode),
-                                        new XElement("Margin", string.Format("{0:0.0}", Math.Floor(keyTop.Margin*10)/10)),
-                                        new XElement("Width", string.Format("{0:0.0}", Math.Floor(keyTop.Width*10)/10)),
-                                        new XElement("Height", string.Format("{0:0.0}", Math.Floor(keyTop.Height*10)/10)),
+                                        new XElement("Margin", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", Math.Floor(keyTop.Margin*10)/10)),
+                                        new XElement("Width", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", Math.Floor(keyTop.Width*10)/10)),
+                                        new XElement("Height", string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", Math.Floor(keyTop.Height*10)/10)),
                                         new XElement("IsHome", keyTop.IsHome)
                                         )
                                     )

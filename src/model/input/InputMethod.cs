@@ -270,6 +270,7 @@ namespace com.garvilin.WeatherTyping.model.input
             // Returns the SHA-256 of the metadata followed by the method bodies. This 32-byte hash
             // is what SignKeyFilter and SignInputFilter sign.
             byte[] hash = sha256.ComputeHash(stream);
+            sha256.Dispose();
             return hash;
         }
 
@@ -300,6 +301,7 @@ namespace com.garvilin.WeatherTyping.model.input
             SHA256CryptoServiceProvider sha256 = new SHA256CryptoServiceProvider();
 
             byte[] hash = sha256.ComputeHash(stream);
+            sha256.Dispose();
             return hash;
         }
 
@@ -321,6 +323,7 @@ namespace com.garvilin.WeatherTyping.model.input
                 if (!(_custom is System.MarshalByRefObject))
                 {
                     LogWriter.Instance.Out("Application: Plugin custom is not MarshalByRefObject[" + Name + "]", LogWriter.LogLevel.ERROR);
+                    _custom = null;
                     throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginSecurity"), Name));
                 }
             }

@@ -135,7 +135,7 @@ namespace com.garvilin.WeatherTyping.model.input
             else
             {
                 // モジュールなし
-                inputMethod.KeyFilter = null;
+                inputMethod.InputFilter = null;
                 LogWriter.Instance.Out("No plugin module: " + path, LogWriter.LogLevel.err);
                 return;
             }
@@ -162,6 +162,8 @@ namespace com.garvilin.WeatherTyping.model.input
                 if (!inputMethod.CheckSignature())
                 {
                     LogWriter.Instance.Out("Invalid signature InputMethod:" + inputMethod.Name, LogWriter.LogLevel.err);
+                    inputMethod.KeyFilter = null;
+                    inputMethod.InputFilter = null;
                     return;
                 }
             }

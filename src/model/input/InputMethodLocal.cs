@@ -48,7 +48,7 @@ namespace com.garvilin.WeatherTyping.model.input
             {
                 builder.Append(weight.Key);
                 builder.Append(" ");
-                builder.Append(string.Format("{0:0.0} ", weight.Value));
+                builder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0} ", weight.Value));
                 builder.Append(" ");
             }
             builder.Append(KeyFilterModule);

@@ -62,7 +62,7 @@ namespace com.garvilin.WeatherTyping.model.input
 
 						method.Weight.Select(x => new XElement("Weight",
 							new XAttribute("Language", x.Key),
-							x.Value.HasValue ? String.Format("{0:0.0}", x.Value): "")),																
+							x.Value.HasValue ? String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", x.Value): "")),																
 						new XElement("Signature", method.Sign(key)),
 						new XElement("KeyFilter",
 							new XElement("Module", method.KeyFilterModule),

@@ -646,9 +646,9 @@ namespace com.garvilin.WeatherTyping.model.player
                 }
             }
 
-            UpdateDisplayString();
-
             Position = 0;
+
+            UpdateDisplayString();
 
             if (language != null)
             {

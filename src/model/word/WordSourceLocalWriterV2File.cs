@@ -40,6 +40,13 @@ namespace com.garvilin.WeatherTyping.model.word
 				// JavaScriptでのParseのしやすさを考えてXMLに保存します。
 				using (var fs = _file.GetOutputStream())
 				{
+					// 署名を保存する並び（読み順）で計算するため、先にパートを並べ替えます。
+					foreach (var part in ws.Words)
+					{
+						var sorted = part.OrderBy(word => ((Words.Word)word).Hira).ToList();
+						part.Clear();
+						sorted.ForEach(part.Add);
+					}
 					// パートを変換します。
 					var parts = ws.Words.Select(part =>
 						new XElement("Part",

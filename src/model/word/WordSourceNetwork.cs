@@ -69,6 +69,7 @@ namespace com.garvilin.WeatherTyping.model.word
 		public override void Clear()
 		{
 			Words.Clear();
+			_current = null;
 		}
 
 
