@@ -583,7 +583,7 @@ namespace com.garvilin.WeatherTyping.game
                 // The replay is written with the history item's check code before the message log
                 // is cleared below, because the log is the replay's content.
                 history = OutputHistory();
-                history.WordHistory = WeatherTypingApplication.Instance.WordHistory;
+                history.WordHistory = new List<string>(WeatherTypingApplication.Instance.WordHistory);
                 history.Replay = await WriteReplay(history.Check);
             }
             else
@@ -895,8 +895,9 @@ namespace com.garvilin.WeatherTyping.game
                 }
                 else if(ic.Type == InputCommand.CommandType.click)
                 {
-                    // Clicks the current state ignores are dropped before they reach any player.
-                    if (_localplayer.GetState().OnTouch(ic.Item).Type == CommandItem.Kind.none)
+                    // Clicks the current state ignores, or that come before any state is set, are
+                    // dropped before they reach any player.
+                    if (_localplayer.GetState() == null || _localplayer.GetState().OnTouch(ic.Item).Type == CommandItem.Kind.none)
                         continue;
 
                     List<ExecCommand> execcommands = new List<ExecCommand>();
@@ -2326,7 +2327,7 @@ namespace com.garvilin.WeatherTyping.game
                         case KeyCodeHelper.DIK_LSHIFT:
                         case KeyCodeHelper.DIK_RSHIFT:
                         case KeyCodeHelper.DIK_SPACE:
-                            continue;
+                            break;
                     }
 
                     // CTRLキー

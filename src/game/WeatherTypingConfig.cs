@@ -240,7 +240,8 @@ namespace com.garvilin.WeatherTyping.game
       set
       {
         // The value is compared with the localized labels, not culture codes. A string matching
-        // neither label keeps the current culture, but pages and resources are still refreshed.
+        // neither label keeps the current culture, or takes the OS UI culture's language when none
+        // is set yet, but pages and resources are still refreshed.
         if (value == ResourceManager.Instance.GetString("PreferenceLanguageJapanese"))
         {
           if (_language == null || _language.Name != "ja-JP")
@@ -254,6 +255,10 @@ namespace com.garvilin.WeatherTyping.game
           {
             _language = new CultureInfo("en-US");
           }
+        }
+        else if (_language == null)
+        {
+          _language = new CultureInfo(CultureInfo.CurrentUICulture.Name == "ja-JP" ? "ja-JP" : "en-US");
         }
 
         // Every page is reconstructed on each assignment, even when the culture does not change.
