@@ -29,9 +29,8 @@ namespace com.garvilin.WeatherTyping.view {
             // Keyboard sizeconvert
             if (v == null)
             {
-                // Missing or non-double input gives a zero-size key. This is a boxed int, not a
-                // double.
-                return 0;
+                // Missing or non-double input gives a zero-size key, as a double like the sizes.
+                return 0.0;
             }
 
             // Width is units × 46 − 4; for example 1.0 gives 42 and 1.5 gives 65.

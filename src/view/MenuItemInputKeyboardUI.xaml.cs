@@ -33,6 +33,13 @@ namespace com.garvilin.WeatherTyping.view {
         /// <param name="e">Event argument.</param>
         private void OnMenuItem(object sender, DependencyPropertyChangedEventArgs e)
         {
+            // The item that was replaced no longer reaches this control.
+            MenuItemInputKeyboard oldItem = e.OldValue as MenuItemInputKeyboard;
+            if (oldItem != null)
+            {
+                oldItem.PropertyChanged -= new PropertyChangedEventHandler(this.OnPropertyChanged);
+            }
+
             // A DataContext of any other type is ignored and no handler is attached.
             MenuItemInputKeyboard menuItem = this.DataContext as MenuItemInputKeyboard;
             if (menuItem == null)

@@ -17,12 +17,12 @@ namespace com.garvilin.WeatherTyping.view
 
         /// <summary>
         /// Rebuilds the description for the newly selected input method, then forwards the event.
-        /// Does nothing when the DataContext is not a MenuItemInputMethod.
+        /// Does nothing when the DataContext is not a MenuItemInputMethod or no method is selected.
         /// </summary>
         private void OnInputMethodChanged(object sender, SelectionChangedEventArgs e)
         {
             MenuItemInputMethod item = this.DataContext as MenuItemInputMethod;
-            if (item != null)
+            if (item != null && item.SelectedInputMethod != null)
             {
                 String description = ResourceManager.Instance.GetString("RuleInputMethodDescription");
                 var selectedInputMethod = item.SelectedInputMethod.InputMethod;

@@ -583,7 +583,15 @@ namespace com.garvilin.WeatherTyping.view
             };
             // InitWord writes into Items[WordNameIndex], so it must run after Items is built.
             InitEdit();
-            InitWord();
+            // With no readable word list the page still opens; Save asks InitWord again on Start.
+            try
+            {
+                InitWord();
+            }
+            catch (Exception ex)
+            {
+                WeatherTypingApplication.Instance.OnError(ex.Message);
+            }
             WeatherTypingApplication.Instance.InitP2P();
         }
 

@@ -186,6 +186,9 @@ namespace com.garvilin.WeatherTyping.view
                         RankingWeb.Init(items);
                         // InitList does nothing on this page; column sizing is done in UpdateList
                         // instead.
+                        // Init runs on every load, so the callbacks are taken off before they are added.
+                        RankingWeb.InitCallback -= InitList;
+                        RankingWeb.UpdateCallback -= UpdateList;
                         RankingWeb.InitCallback += InitList;
                         RankingWeb.UpdateCallback += UpdateList;
                     }

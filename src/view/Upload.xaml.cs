@@ -411,9 +411,12 @@ namespace com.garvilin.WeatherTyping.view
         {
             switch (e.Key)
             {
-                // Return runs the same upload as the button.
+                // Return runs the same upload as the button, and only while the button is enabled.
                 case Key.Return:
-                    this.OnExecute(null, null);
+                    if (this.IsExecuteEnabled)
+                    {
+                        this.OnExecute(null, null);
+                    }
                     break;
 
                 case Key.Escape:
