@@ -2317,7 +2317,7 @@ namespace com.garvilin.WeatherTyping.game
                     // press, and a clear bit signals a release.
                     bool keydown = (data.dwData & 0x80) != 0;
 
-                    // 制御キー
+                    // 制御キー（どれも下の Ctrl の判定とキーフィルタに渡す）
                     switch (key)
                     {
                         case KeyCodeHelper.DIK_LALT:
