@@ -18,6 +18,11 @@ namespace com.garvilin.WeatherTyping.Tests
 	/// </summary>
 	public class InputMethodDataTests
 	{
+		static InputMethodDataTests()
+		{
+			CommonWeatherTyping.Init();
+		}
+
 		private static XElement Shipped(string name)
 		{
 			return XElement.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "resource", "InputMethod", name), LoadOptions.PreserveWhitespace);
