@@ -607,7 +607,7 @@ namespace com.garvilin.WeatherTyping.game
       CPUSpeed = GetInt("Game", "CPUSpeed", 300);
       WordName = GetString("Game", "WordName", DefaultWord);
       Rule.Words = GetInt("Game", "WordCount", 30);
-      Rule.WinAll = (GetInt("Game", "WinAll", 0) == 0 ? Rule.WinAllType.None : Rule.WinAllType.All);
+      Rule.WinAll = (GetInt("Game", "WinAll", 0) == 0 ? Rule.WinAllType.TotalPoint : Rule.WinAllType.Word);
       RankCount = GetInt("Game", "RankCount", 1000);
 
       CPUSameInputMethod = GetBool("Game", "SameInputMethodCPU", true);
@@ -903,7 +903,7 @@ namespace com.garvilin.WeatherTyping.game
       SetInt("Game", "CPUSpeed", CPUSpeed);
       SetString("Game", "WordName", WordName);
       SetInt("Game", "WordCount", Rule.Words);
-      SetInt("Game", "WinAll", Rule.WinAll == Rule.WinAllType.None ? 0 : 1);
+      SetInt("Game", "WinAll", Rule.WinAll == Rule.WinAllType.TotalPoint ? 0 : 1);
       SetInt("Game", "RankCount", RankCount);
       // UserInputMethod must be non-null here. ReadConfig always assigns one unless the fallback
       // lookup itself finds nothing.

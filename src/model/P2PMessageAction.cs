@@ -119,7 +119,7 @@ namespace com.garvilin.WeatherTyping.model {
             InputString = null;
             Position = null;
             if (VersionWeatherTyping.InstanceApp.IMPlugin()) {
-                ushort v = (ushort)StreamHelper.GetShort(reader);
+                ushort v = StreamHelper.GetShort(reader);
                 if((v & 2) == 2){
                     InputString = StreamHelper.GetString(reader);
                 }

@@ -55,10 +55,10 @@ namespace com.garvilin.WeatherTyping.model {
             WordAuthor = StreamHelper.GetString(reader);
             WordName = StreamHelper.GetString(reader);
             // Any value other than 1 reads as false.
-            Host = (StreamHelper.GetInt(reader) == 1) ? true : false;
+            Host = StreamHelper.GetInt(reader) == 1;
 
-            var x = StreamHelper.GetShort(reader);
-            for (int i = 0; i < x; i++) {
+            var count = StreamHelper.GetShort(reader);
+            for (int i = 0; i < count; i++) {
                 Rule.Add(StreamHelper.GetInt(reader));
             }
         }

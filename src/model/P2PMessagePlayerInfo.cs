@@ -140,7 +140,7 @@ namespace com.garvilin.WeatherTyping.model {
                 if (VersionWeatherTyping.InstanceApp.IMPlugin()) {
                     InputMethodVersion = StreamHelper.GetInt(reader);
                 } else if (VersionWeatherTyping.InstanceApp.EnableInputShiftKana()
-                    && InputMethodAuthor == "Garvilin System" && InputMethodName == "JISかな") {
+                    && InputMethodAuthor == KnownSignature.GarvilinSystem && InputMethodName == "JISかな") {
                     InputMethodVersion = 2;
                 } else {
                     InputMethodVersion = 1;
@@ -153,12 +153,12 @@ namespace com.garvilin.WeatherTyping.model {
             }
 
             if (VersionWeatherTyping.InstanceApp.IMPlugin()) {
-                int c = StreamHelper.GetInt(reader);
+                int count = StreamHelper.GetInt(reader);
 
                 InputMethodWeight = new Dictionary<string, double?>();
-                for (int i = 0; i < c; i++) {
+                for (int i = 0; i < count; i++) {
                     string key = StreamHelper.GetString(reader);
-                    InputMethodWeight[key] = StreamHelper.GetInt(reader) / (double?)10.0;
+                    InputMethodWeight[key] = StreamHelper.GetInt(reader) / 10.0;
                 }
             }
 
@@ -175,7 +175,7 @@ namespace com.garvilin.WeatherTyping.model {
             } else {
                 InputKeyboardAuthor = KnownSignature.GarvilinSystem;
                 InputKeyboardVersion = 1;
-                if (InputMethodAuthor == "Garvilin System" && InputMethodName == "Qwerty") {
+                if (InputMethodAuthor == KnownSignature.GarvilinSystem && InputMethodName == "Qwerty") {
                     InputMethodName = "QwertyJP";
                     // For these methods the first byte array holds the keyboard flag: missing,
                     // empty or 0 means KB106, anything else KB101. The key mapping and the input
@@ -187,7 +187,7 @@ namespace com.garvilin.WeatherTyping.model {
                     }
                     KeyCustom = InputCustom;
                     InputCustom = StreamHelper.GetBytes(reader);
-                } else if (InputMethodAuthor == "Garvilin System" && InputMethodName == "Dvorak") {
+                } else if (InputMethodAuthor == KnownSignature.GarvilinSystem && InputMethodName == "Dvorak") {
                     InputMethodName = "DvorakJP";
                     if (KeyCustom == null || KeyCustom.Length == 0 || KeyCustom[0] == 0) {
                         InputKeyboardName = ResourceManager.Instance.GetString("KB106");

@@ -7,11 +7,7 @@ namespace com.garvilin.WeatherTyping.model {
     public class Rule {
         public enum WinAllType {
             TotalPoint = 0, // 得点優先
-            Word = 1,       // 単語単位
-            None = TotalPoint,    // TotalPoint の別名
-            Next = TotalPoint,    // TotalPoint の別名
-            Mistake = TotalPoint, // TotalPoint の別名
-            All = Word            // Word の別名
+            Word = 1        // 単語単位
         }
 
         public Rule.WinAllType WinAll { get; set; }
@@ -31,7 +27,7 @@ namespace com.garvilin.WeatherTyping.model {
             v.Add(0);
 
             // 単語の数
-            v.Add((int)Words);
+            v.Add(Words);
 
             // 勝利条件
             switch (WinAll) {
@@ -56,10 +52,10 @@ namespace com.garvilin.WeatherTyping.model {
             e.MoveNext();
 
             e.MoveNext();
-            Words = (int)e.Current;
+            Words = e.Current;
 
             e.MoveNext();
-            switch ((int)e.Current) {
+            switch (e.Current) {
                 case 0:
                     WinAll = Rule.WinAllType.TotalPoint;
                     break;

@@ -190,9 +190,9 @@ namespace com.garvilin.WeatherTyping.view
                 },
             };
 
-            // The default sort follows the win rule: TotalPoint for Mistake, Complete for Word.
+            // The default sort follows the win rule: TotalPoint for TotalPoint, Complete for Word.
             // Any other rule keeps the list's own default.
-            if (WeatherTypingConfig.Instance.RuleTmp.WinAll == model.Rule.WinAllType.Mistake)
+            if (WeatherTypingConfig.Instance.RuleTmp.WinAll == model.Rule.WinAllType.TotalPoint)
             {
                 RankingItemList.DefaultSort = "TotalPoint";
             }

@@ -142,7 +142,7 @@ namespace com.garvilin.WeatherTyping.view
 
 
       };
-      if (WeatherTypingConfig.Instance.RuleTmp.WinAll == Rule.WinAllType.Next)
+      if (WeatherTypingConfig.Instance.RuleTmp.WinAll == Rule.WinAllType.TotalPoint)
       {
         ResultItemList.DefaultSort = "TotalPoint";
       }

@@ -32,11 +32,9 @@ namespace com.garvilin.WeatherTyping.model.history
         /// </summary>
         public static int CalcTotalPoint(int speed, int accuracy, int complete, string inputMethodAuthor, string inputMethodName, int inputMethodVersion, Dictionary<string, double?> inputMethodWeight, List<string> languages)
         {
-            int totalPoint = 0;
-
             // Raw score is speed times accuracy; with fewer than 30 completed words it is scaled
             // down linearly, e.g. 10 words keeps a third.
-            totalPoint = speed * accuracy;
+            int totalPoint = speed * accuracy;
             if (complete < 30)
                 totalPoint = totalPoint * complete / 30;
 

@@ -202,7 +202,7 @@ namespace com.garvilin.WeatherTyping.model.history
                     PutString(buf, score.InputMethodAuthor);
                     // The name is normalised as the writer stores it, so older sessions hash the
                     // same before and after saving.
-                    PutString(buf, UpdateLang(this.Version, score.InputMethodName)); 
+                    PutString(buf, UpdateLang(Version, score.InputMethodName)); 
                 }
                 PutInt(buf, score.TotalPoint);
             }
@@ -248,7 +248,7 @@ namespace com.garvilin.WeatherTyping.model.history
 
             // Relies on LocalScore, which is null when there is no single score and no "Local
             // Player" entry.
-            var score = this.LocalScore;
+            var score = LocalScore;
 
             PutString(buf, name);
 

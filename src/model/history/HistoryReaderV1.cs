@@ -176,24 +176,24 @@ namespace com.garvilin.WeatherTyping.model.history
 
 		public async Task Read(History history, File file)
 		{
-			CSVFile csv = new CSVFile(10);
+			CSVFile csv = new CSVFile(COLUMNS);
 			using (Stream sfile = file.GetInputStream())
 			{
 				long len = sfile.Length;
-				byte[] b = new byte[len];
+				byte[] inBuf = new byte[len];
 				// The whole file is read with a single Read call into a buffer sized from the
 				// stream length.
-				sfile.Read(b, 0, (int)len);
-				byte[] c = new byte[len];
+				sfile.Read(inBuf, 0, (int)len);
+				byte[] outBuf = new byte[len];
 				// The decoded output goes into a buffer the same size as the input. The length is
-				// passed by ref, but the MemoryStream below still wraps all of c.
-				long ret = CommonNative.Instance.Functions.Filter(1, b, len, c, ref len, false);
+				// passed by ref, but the MemoryStream below still wraps all of outBuf.
+				long ret = CommonNative.Instance.Functions.Filter(1, inBuf, len, outBuf, ref len, false);
 				if (ret != 0L)
 				{
 					LogWriter.Instance.Out ("HistoryReaderV1:Read:" + ret.ToString ("x"), LogWriter.LogLevel.ERROR);
 					throw new Exception( ResourceManager.Instance.GetString("ErrorScoreLoad"));
 				}
-				using (var ms = new MemoryStream (c))
+				using (var ms = new MemoryStream (outBuf))
 				{
 					using (StreamReader reader = new StreamReader (ms, Encoding.GetEncoding ("Shift_JIS")))
 					{
@@ -222,11 +222,11 @@ namespace com.garvilin.WeatherTyping.model.history
 				result.Speed = Int32.Parse(csv.At(i,4));
 				result.Accuracy = Int32.Parse(csv.At(i,5));
 				// Column 6 holds either "complete/words" or only the completed count.
-				var kanastr = csv.At(i,6).Split(new System.Char[] { '/' });
-				result.Complete = Int32.Parse(kanastr[0]);
-				if (kanastr.Length > 1)
+				var completeAndWords = csv.At(i,6).Split(new System.Char[] { '/' });
+				result.Complete = Int32.Parse(completeAndWords[0]);
+				if (completeAndWords.Length > 1)
 				{
-					result.Words = Int32.Parse(kanastr[1]);
+					result.Words = Int32.Parse(completeAndWords[1]);
 				}
 				else
 				{
@@ -288,21 +288,21 @@ namespace com.garvilin.WeatherTyping.model.history
 			}
 			item.Date = v1.Date;
 			item.Words = v1.Words;
-			item.WordHistory = new System.Collections.Generic.List<string> ();
+			item.WordHistory = new List<string> ();
 			item.Comment = "";
 			item.Replay = "";
 			var player = new HistoryItem.PlayerScore();
 			item.PlayerScores.Add(player);
 			player.PlayerType = "Local Player";
 			player.Name = v1.Name;
-			player.Color = new Common.Primitive.Color((byte)245, (byte)98, (byte)5);
+			player.Color = new Common.Primitive.Color(245, 98, 5);
 			player.Speed = v1.Speed;
-			player.SpeedHistory = new System.Collections.Generic.List<int?>();
+			player.SpeedHistory = new List<int?>();
 			player.Accuracy = v1.Accuracy;
-			player.AccuracyHistory = new System.Collections.Generic.List<int?>();
+			player.AccuracyHistory = new List<int?>();
 			player.Complete = v1.Complete;
-			player.CompleteHistory = new System.Collections.Generic.List<int>();
-			player.Languages = new System.Collections.Generic.List<string>();
+			player.CompleteHistory = new List<int>();
+			player.Languages = new List<string>();
 			string author = "";
 			string name = "";
 			switch(v1.InputMethod)
@@ -338,10 +338,10 @@ namespace com.garvilin.WeatherTyping.model.history
 			player.InputMethodVersion = 2;
 			// The record claims version 2, but the weight comes from the version 1 layout. It is
 			// copied only when exactly one layout matches, and otherwise keeps its default.
-			var l = from x in InputMethodFactory.InputMethods where x.Author == author && x.Name == name && x.Version == 1 select x;
-			if (l.Count() == 1)
+			var matches = from x in InputMethodFactory.InputMethods where x.Author == author && x.Name == name && x.Version == 1 select x;
+			if (matches.Count() == 1)
 			{
-				player.InputMethodWeight = l.First().Weight;
+				player.InputMethodWeight = matches.First().Weight;
 			}
 			player.TotalPoint = v1.TotalPoint;
 			// The overall check has to be computed last, after every field it may cover is set.

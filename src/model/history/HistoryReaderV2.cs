@@ -57,7 +57,7 @@ namespace com.garvilin.WeatherTyping.model.history
 			long lengthOriginal = 0;
 			// First call passes a null output buffer to get the unpacked size in lengthOriginal;
 			// the second call fills a buffer of that size.
-			var status = Common.CommonNative.Instance.Functions.Filter(2, bufferCompress, (long)length, null, ref lengthOriginal, false);
+			var status = Common.CommonNative.Instance.Functions.Filter(2, bufferCompress, length, null, ref lengthOriginal, false);
 			if (status != 0x0000L)
 			{
 				LogWriter.Instance.Out("HistoryReaderV2:Read:" + status.ToString("x"), LogWriter.LogLevel.ERROR);
@@ -65,7 +65,7 @@ namespace com.garvilin.WeatherTyping.model.history
 			}
 
 			var bufferOriginal = new byte[lengthOriginal];
-			status = Common.CommonNative.Instance.Functions.Filter(2, bufferCompress, (long)length, bufferOriginal, ref lengthOriginal, false);
+			status = Common.CommonNative.Instance.Functions.Filter(2, bufferCompress, length, bufferOriginal, ref lengthOriginal, false);
 			if (status != 0x0000L)
 			{
 				LogWriter.Instance.Out("HistoryReaderV2:Read:" + status.ToString("x"), LogWriter.LogLevel.ERROR);

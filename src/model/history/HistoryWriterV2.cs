@@ -88,10 +88,10 @@ namespace com.garvilin.WeatherTyping.model.history
                     Int64 outBufLen = 0;
                     // First call passes no output buffer and only reports the needed size in
                     // outBufLen.
-                    var r = com.garvilin.Common.CommonNative.Instance.Functions.Filter(2, inBuf, inBuf.Length, null, ref outBufLen, true);
-                    if (r != 0)
+                    var status = com.garvilin.Common.CommonNative.Instance.Functions.Filter(2, inBuf, inBuf.Length, null, ref outBufLen, true);
+                    if (status != 0)
                     {
-                        com.garvilin.Common.Log.LogWriter.Instance.Out("HistoryWriterV2:Write:" + r.ToString("x"), com.garvilin.Common.Log.LogWriter.LogLevel.ERROR);
+                        com.garvilin.Common.Log.LogWriter.Instance.Out("HistoryWriterV2:Write:" + status.ToString("x"), com.garvilin.Common.Log.LogWriter.LogLevel.ERROR);
                         throw new Exception(com.garvilin.Common.Resource.ResourceManager.Instance.GetString("ErrorScoreLoad"));
                     }
 
@@ -99,16 +99,16 @@ namespace com.garvilin.WeatherTyping.model.history
                     // length it returns is written out.
                     var outBuf = new byte[outBufLen];
 
-                    r = com.garvilin.Common.CommonNative.Instance.Functions.Filter(2, inBuf, inBuf.Length, outBuf, ref outBufLen, true);
-                    if (r != 0)
+                    status = com.garvilin.Common.CommonNative.Instance.Functions.Filter(2, inBuf, inBuf.Length, outBuf, ref outBufLen, true);
+                    if (status != 0)
                     {
-                        com.garvilin.Common.Log.LogWriter.Instance.Out("HistoryWriterV2:Write:" + r.ToString("x"), com.garvilin.Common.Log.LogWriter.LogLevel.ERROR);
+                        com.garvilin.Common.Log.LogWriter.Instance.Out("HistoryWriterV2:Write:" + status.ToString("x"), com.garvilin.Common.Log.LogWriter.LogLevel.ERROR);
                         throw new Exception(com.garvilin.Common.Resource.ResourceManager.Instance.GetString("ErrorScoreLoad"));
                     }
 
-                    using (System.IO.Stream stream2 = file.GetOutputStream())
+                    using (System.IO.Stream fileStream = file.GetOutputStream())
                     {
-                        await stream2.WriteAsync(outBuf, 0, (int)outBufLen);
+                        await fileStream.WriteAsync(outBuf, 0, (int)outBufLen);
                     }
                 }
             }

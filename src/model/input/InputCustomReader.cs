@@ -12,8 +12,8 @@ namespace com.garvilin.WeatherTyping.model.input
     {
         public virtual void Read(IInputCustom inputCustom, byte[] binary)
         {
-            var b = inputCustom.Customization;
-            for (var i = 0; i < b.Count(); i++)
+            var customization = inputCustom.Customization;
+            for (var i = 0; i < customization.Count(); i++)
             {
                 // Short input leaves the remaining flags as they are, and extra bytes past the
                 // flag count are ignored.
@@ -21,11 +21,11 @@ namespace com.garvilin.WeatherTyping.model.input
                 {
                     var flag = new BitFlag(inputCustom.Customization.Count());
                     // The long shift limits this format to 64 flags.
-                    flag.Bits = ((long)1) << i;
-                    b.Set(flag);
+                    flag.Bits = 1L << i;
+                    customization.Set(flag);
                 }
             }
-            inputCustom.Customization = b;
+            inputCustom.Customization = customization;
         }
 
         public InputCustomReader() {}

@@ -15,7 +15,7 @@ namespace com.garvilin.WeatherTyping.model.input
             var b = new byte[inputCustom.Customization.Count()];
             for (var i = 0; i < b.Length; i++)
             {
-                b[i] = (byte)((inputCustom.Customization.IsSet(new BitFlag(inputCustom.Customization.Count()) { Bits = ((long)1) << i })) ? 1 : 0);
+                b[i] = (byte)((inputCustom.Customization.IsSet(new BitFlag(inputCustom.Customization.Count()) { Bits = 1L << i })) ? 1 : 0);
             }
             return b;
         }

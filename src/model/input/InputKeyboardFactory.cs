@@ -115,11 +115,11 @@ namespace com.garvilin.WeatherTyping.model.input
             try
             {
                 IInputKeyboardReader reader = null;
-                using (Stream imgStream = new com.garvilin.Common.IO.File(path).GetInputStream())
+                using (Stream stream = new com.garvilin.Common.IO.File(path).GetInputStream())
                 {
                     // The XML is always parsed from the start of the stream.
-                    imgStream.Seek(0, System.IO.SeekOrigin.Begin);
-                    reader = new InputKeyboardLocalReader(XElement.Load(imgStream));
+                    stream.Seek(0, System.IO.SeekOrigin.Begin);
+                    reader = new InputKeyboardLocalReader(XElement.Load(stream));
                 }
 
                 InputKeyboardImpl inputKeyboard = reader.Read(onlyMeta, oldInputKeyboard);
@@ -144,10 +144,10 @@ namespace com.garvilin.WeatherTyping.model.input
         /// <summary>
         /// Returns null both when no keyboard matches and when more than one has the same ID.
         /// </summary>
-        public static InputKeyboardImpl Find(string auther, string name, int version)
+        public static InputKeyboardImpl Find(string author, string name, int version)
         {
             InputKeyboardImpl inputKeyboard = null;
-            IEnumerable<InputKeyboardImpl> list = InputKeyboards.Where(x => x.ID == auther + ":" + name + ":" + version);
+            IEnumerable<InputKeyboardImpl> list = InputKeyboards.Where(x => x.ID == author + ":" + name + ":" + version);
             if (list.Count() == 1)
             {
                 inputKeyboard = list.First();

@@ -23,9 +23,8 @@ namespace com.garvilin.WeatherTyping.model.input
 
         public void Write(InputKeyboardImpl inputKeyboard, Signature key)
         {
-            var dict = inputKeyboard as InputKeyboardLocal;
+            var keyboard = inputKeyboard as InputKeyboardLocal;
 
-            var hasher = new FileHash();
         
             try
             {
@@ -38,14 +37,14 @@ namespace com.garvilin.WeatherTyping.model.input
                         new XElement("InputKeyboard",
 
                             new XAttribute("Version", xml_version),
-                            new XElement("Version", dict.Version),
-                            new XElement("Name", dict.Name),
-                            new XElement("Author", dict.Author),
-                            new XElement("Memo", dict.Memo),
-                            new XElement("Signature", dict.Sign(key)),
+                            new XElement("Version", keyboard.Version),
+                            new XElement("Name", keyboard.Name),
+                            new XElement("Author", keyboard.Author),
+                            new XElement("Memo", keyboard.Memo),
+                            new XElement("Signature", keyboard.Sign(key)),
 
                             new XElement("KeyBoard",
-                                from line in dict.KeyLines
+                                from line in keyboard.KeyLines
                                 select new XElement("KeyLine",
                                     from keyTop in  line.KeyTops.Where(x => (x.KeyCode != WTKeyCode.None))
                                     select new XElement("KeyTop",

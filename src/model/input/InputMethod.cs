@@ -445,19 +445,19 @@ namespace com.garvilin.WeatherTyping.model.input
             InputAutomaton now = root;
             while (!now.IsAccept())
             {
-                KeyValuePair<int, InputAutomaton.Connect>? p = null;
-                foreach (KeyValuePair<int, InputAutomaton.Connect> t in now.GetConnect())
+                KeyValuePair<int, InputAutomaton.Connect>? selected = null;
+                foreach (KeyValuePair<int, InputAutomaton.Connect> connect in now.GetConnect())
                 {
-                    if (custom.IsSet(t.Value.Flags))
+                    if (custom.IsSet(connect.Value.Flags))
                     {
-                        p = t;
+                        selected = connect;
                     }
                 }
-                if (p == null)
+                if (selected == null)
                 {
-                    p = now.GetConnect().First();
+                    selected = now.GetConnect().First();
                 }
-                int code = p.Value.Key;
+                int code = selected.Value.Key;
                 bool isWait = false;
                 now = now.Input(code, out isWait);
                 count++;

@@ -40,8 +40,6 @@ namespace com.garvilin.WeatherTyping.model.input
 
         public static void Init()
         {
-            var hash = new FileHash();
-
             PluginLoader.Init( ResourceManager.Instance.GetString("Title"), Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderInputMethod")));
 
             // 辞書登録
@@ -198,10 +196,10 @@ namespace com.garvilin.WeatherTyping.model.input
             }
         }
 
-        public static InputMethod Find(string auther, string name, int version)
+        public static InputMethod Find(string author, string name, int version)
         {
             InputMethod inputMethod = null;
-            var selected = InputMethods.Where(x => (x.ID == auther + ":" + name + ":" + version));
+            var selected = InputMethods.Where(x => (x.ID == author + ":" + name + ":" + version));
             if (selected.Count() == 1)
             {
                 inputMethod = selected.First();

@@ -59,15 +59,15 @@ namespace com.garvilin.WeatherTyping.model.input
             builder.Append(" ");
             builder.Append(InputFilterName);
             builder.Append(" ");
-            var bindata1 = Encoding.UTF8.GetBytes(builder.ToString());
-            var bindata2 = GetBinary(KeyFilter);
-            var bindata3 = GetBinary(InputFilter);
+            var metaBytes = Encoding.UTF8.GetBytes(builder.ToString());
+            var keyFilterBytes = GetBinary(KeyFilter);
+            var inputFilterBytes = GetBinary(InputFilter);
 
-            var result = new byte[bindata1.Length + bindata2.Length + bindata3.Length];
+            var result = new byte[metaBytes.Length + keyFilterBytes.Length + inputFilterBytes.Length];
 
-            Array.Copy(bindata1, 0, result, 0, bindata1.Length);
-            Array.Copy(bindata2, 0, result, bindata1.Length, bindata2.Length);
-            Array.Copy(bindata3, 0, result, bindata1.Length + bindata2.Length, bindata3.Length);
+            Array.Copy(metaBytes, 0, result, 0, metaBytes.Length);
+            Array.Copy(keyFilterBytes, 0, result, metaBytes.Length, keyFilterBytes.Length);
+            Array.Copy(inputFilterBytes, 0, result, metaBytes.Length + keyFilterBytes.Length, inputFilterBytes.Length);
 
             return result;
         }

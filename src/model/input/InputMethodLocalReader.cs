@@ -58,7 +58,7 @@ namespace com.garvilin.WeatherTyping.model.input
 				return new
 					{
 						Language = language,
-						Weight = (((string)weight).Equals("") ? (double?)null : (double?)weight)
+						Weight = (((string)weight).Equals("") ? null : (double?)weight)
 					};
 			}).ToDictionary(x => x.Language, x => x.Weight);
 
@@ -92,20 +92,20 @@ namespace com.garvilin.WeatherTyping.model.input
                 inputMethod.InputFilterKeyMaps =
                     (from plane in _root.Element("KeyMaps").Elements("Plane")
                      select
-                         (from Key in plane.Elements("KeyMap")
+                         (from keyMap in plane.Elements("KeyMap")
                           select new KeyMap
                           {
-                              PhysicalKey = KeyCodeHelper.CombineKeys(((string)Key.Element("PhysicalKeyCode")).Split(',').Select(x => (WTKeyCode)Enum.Parse(typeof(WTKeyCode), x))),
-                              VirtualKey = ((string)Key.Element("VirtualKeyCode")).ToCharArray()[0]
+                              PhysicalKey = KeyCodeHelper.CombineKeys(((string)keyMap.Element("PhysicalKeyCode")).Split(',').Select(x => (WTKeyCode)Enum.Parse(typeof(WTKeyCode), x))),
+                              VirtualKey = ((string)keyMap.Element("VirtualKeyCode")).ToCharArray()[0]
                           }
                          ).ToList()
                      ).ToList();
             }
-            catch (Exception Err)
+            catch (Exception ex)
             {
-                LogWriter.Instance.Out("Loading InputMethod error. " + Err.Message, LogWriter.LogLevel.err);
-                LogWriter.Instance.StackTrace(Err);
-                throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginLoad"), inputMethod.Name, Err.Message));
+                LogWriter.Instance.Out("Loading InputMethod error. " + ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.StackTrace(ex);
+                throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginLoad"), inputMethod.Name, ex.Message));
             }
             return inputMethod;
         }

@@ -32,8 +32,6 @@ namespace com.garvilin.WeatherTyping.model.input
 		{
 			InputMethodLocal method = inputMethod as InputMethodLocal;
 
-			FileHash hash = new FileHash();
-
 			try
 			{
 				// The weight is recalculated before writing so the saved Weight elements match the

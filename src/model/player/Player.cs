@@ -534,19 +534,19 @@ namespace com.garvilin.WeatherTyping.model.player
             IsInitInputMethod = true;
         }
 
-        public void AddActions(List<ExecCommand> v)
+        public void AddActions(List<ExecCommand> actions)
         {
-            _actions.Add(v);
+            _actions.Add(actions);
         }
 
         /// <summary>
         /// Takes one queued action batch per call, in FIFO order, and counts it as a frame.
         /// </summary>
-        public void GetActions(List<ExecCommand> v)
+        public void GetActions(List<ExecCommand> actions)
         {
             if (_actions.Count != 0)
             {
-                v.AddRange(_actions[0]);
+                actions.AddRange(_actions[0]);
                 _actions.RemoveAt(0);
                 Frame++;
             }
@@ -562,10 +562,10 @@ namespace com.garvilin.WeatherTyping.model.player
             return _actions.Count != 0;
         }
 
-        public double GetPercecnt()
+        public double GetPercent()
         {
             if ((Lose + Win) != 0)
-                return (double) (100*Win)/(double) (Lose + Win);
+                return (double) (100*Win)/(Lose + Win);
             else
                 return 0;
         }
@@ -574,9 +574,9 @@ namespace com.garvilin.WeatherTyping.model.player
         {
             // A positive handicap lengthens the wait by HANDICAP_TIME ms per key of the word, and
             // a negative one shortens it. The result is clamped at 0, e.g. 500 + 1.5*20*10 = 800.
-            int t = (int) (WAIT_TIME + Handicap*HANDICAP_TIME*_wordLength);
-            if (t < 0) return 0;
-            return t;
+            int wait = (int) (WAIT_TIME + Handicap*HANDICAP_TIME*_wordLength);
+            if (wait < 0) return 0;
+            return wait;
         }
 
         public virtual void SetWord(String language, string kanji, string hira)
@@ -656,7 +656,7 @@ namespace com.garvilin.WeatherTyping.model.player
             }
         }
 
-        public bool Input(int c, CommandItem.Result result)
+        public bool Input(int key, CommandItem.Result result)
         {
             _changeString = true;
 
@@ -673,7 +673,7 @@ namespace com.garvilin.WeatherTyping.model.player
             {
                 //バージョン3.0.2以前 か クライアント以外 なら 自力で入力
                 //バージョン3.1.x以降 は ローカル外(クライアント/リモートプレイヤー)なら 入力結果を取得
-                _current = _current.Input(c, ref input, CurrentInputCustom);
+                _current = _current.Input(key, ref input, CurrentInputCustom);
             }
             else
             {
@@ -758,8 +758,8 @@ namespace com.garvilin.WeatherTyping.model.player
             if (!VersionWeatherTyping.InstanceApp.IMPlugin() || Kind == PlayerKind.PrePlayer || Kind == PlayerKind.CPU)
             {
                 //バージョン3.0.2以前 or クライアント以外
-                int state = -1;
-                s = CurrentInputMethod.InputFilter.FromAutomaton(_word, _current, CurrentInputCustom, ref pos, ref state);
+                int nextKey = -1;
+                s = CurrentInputMethod.InputFilter.FromAutomaton(_word, _current, CurrentInputCustom, ref pos, ref nextKey);
             }
             else
             {
@@ -858,7 +858,7 @@ namespace com.garvilin.WeatherTyping.model.player
             return null;
         }
 
-        public virtual P2PMessageWord CreateWordMessage(Words.Word pWord)
+        public virtual P2PMessageWord CreateWordMessage(Words.Word word)
         {
             return null;
         }

@@ -16,7 +16,7 @@ namespace com.garvilin.WeatherTyping.model.player
   {
    get
    {
-    return "ffffffff-ffff-fffffffff-ffffffffffff";
+    return CPUID;
    }
    set
    {
@@ -102,12 +102,8 @@ namespace com.garvilin.WeatherTyping.model.player
     InputMethodAuthor = CurrentInputMethod.Author,
     InputMethodWeight = CurrentInputMethod.Weight
    };
-   var customwriter = new input.KeyCustomWriter();
-   byte[] b = customwriter.Write(CurrentInputMethod.KeyFilter, CurrentKeyCustom);
-   message.KeyCustom = b;
-   var inputcustomwriter = new input.InputCustomWriter();
-   byte[] binput = inputcustomwriter.Write(CurrentInputCustom);
-   message.InputCustom = binput;
+   message.KeyCustom = new input.KeyCustomWriter().Write(CurrentInputMethod.KeyFilter, CurrentKeyCustom);
+   message.InputCustom = new input.InputCustomWriter().Write(CurrentInputCustom);
 
    message.InputKeyboardName = CurrentKeyboard.Name;
    message.InputKeyboardAuthor = CurrentKeyboard.Author;
@@ -138,7 +134,7 @@ namespace com.garvilin.WeatherTyping.model.player
    message.Input = new List<int>();
    if (IsRetired && !_sendRetire)
    {
-    message.Input.Add((4 << 24) + (1 << 16) + 407);
+    message.Input.Add(((int)CommandItem.Result.End << 24) + ((int)CommandItem.Kind.key << 16) + (int)WTKeyCode.KEY_ESCAPE);
     _sendRetire = true;
    }
    long curtime = Common.App.ApplicationBase.CurrentTime;
@@ -162,29 +158,29 @@ namespace com.garvilin.WeatherTyping.model.player
     time -= curtime - EndTime;
    }
    _times += (int)time;
-   int newtype = _times * _cpuspeed / 60000 - _typed;
-   _typed += newtype;
+   int newTyped = _times * _cpuspeed / 60000 - _typed;
+   _typed += newTyped;
    int key;
    string dummy = "";
    InputAutomaton current = _current;
-   for (int i = 0; i < newtype; i++)
+   for (int i = 0; i < newTyped; i++)
    {
     if (current != null)
     {
      if (!IsAccept() && !current.IsAccept())
      {
       CommandItem.Result result = CommandItem.Result.Ok;
-      if ((current = Input1(current, CurrentInputCustom, ref dummy, out key)).IsAccept())
+      if ((current = InputOneKey(current, CurrentInputCustom, ref dummy, out key)).IsAccept())
       {
        EndTime = Common.App.ApplicationBase.CurrentTime;
        result = CommandItem.Result.Accept;
       }
-      int n = 0x10000 + key;
+      int command = ((int)CommandItem.Kind.key << 16) + key;
       if (VersionWeatherTyping.InstanceApp.IMPlugin())
       {
-       n += ((int)result) << 24;
+       command += ((int)result) << 24;
       }
-      message.Input.Add(n);
+      message.Input.Add(command);
      }
     }
    }
@@ -200,14 +196,10 @@ namespace com.garvilin.WeatherTyping.model.player
       InputStringOld = InputString;
      }
     }
-    int? value;
-    value = PositionOld;
-    int? value2 = Position;
-    if (value.GetValueOrDefault() != value2.GetValueOrDefault() || value.HasValue != value2.HasValue)
+    if (PositionOld != Position)
     {
      message.Position = Position;
-     value2 = Position;
-     if (value2.HasValue)
+     if (Position.HasValue)
      {
       PositionOld = Position;
      }
@@ -235,15 +227,15 @@ namespace com.garvilin.WeatherTyping.model.player
     Hira = word.Hira
    };
   }
-  private InputAutomaton Input1(InputAutomaton current, IInputCustom custom, ref string s, out int c)
+  private InputAutomaton InputOneKey(InputAutomaton current, IInputCustom custom, ref string s, out int nextKey)
   {
-   int val = 0;
-   c = 0;
-   s = CurrentInputMethod.InputFilter.FromAutomaton(current, current, CurrentInputCustom, ref val, ref c);
+   int pos = 0;
+   nextKey = 0;
+   s = CurrentInputMethod.InputFilter.FromAutomaton(current, current, CurrentInputCustom, ref pos, ref nextKey);
    if (!current.IsAccept())
    {
-    bool isBeepSoundRequired = false;
-    current = current.Input(c, ref isBeepSoundRequired, null);
+    bool accepted = false;
+    current = current.Input(nextKey, ref accepted, null);
    }
    return current;
   }

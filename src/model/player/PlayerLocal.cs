@@ -147,12 +147,12 @@ namespace com.garvilin.WeatherTyping.model.player
    message.Input = new List<int>();
    for (int i = 0; i < _inputdata.Count; i++)
    {
-    int t = ((int)_inputdata[i].Type << 16) + ((int)_inputdata[i].Key);
+    int command = ((int)_inputdata[i].Type << 16) + _inputdata[i].Key;
     if (VersionWeatherTyping.InstanceApp.IMPlugin())
     {
-     t += ((int)_inputdata[i].Result) << 24;
+     command += ((int)_inputdata[i].Result) << 24;
     }
-    message.Input.Add(t);
+    message.Input.Add(command);
    }
    message.InputString = null;
    message.Position = null;
@@ -166,14 +166,10 @@ namespace com.garvilin.WeatherTyping.model.player
       InputStringOld = InputString;
      }
     }
-    int? value;
-    value = PositionOld;
-    int? value2 = Position;
-    if (value.GetValueOrDefault() != value2.GetValueOrDefault() || value.HasValue != value2.HasValue)
+    if (PositionOld != Position)
     {
      message.Position = Position;
-     value2 = Position;
-     if (value2.HasValue)
+     if (Position.HasValue)
      {
       PositionOld = Position;
      }
@@ -214,12 +210,8 @@ namespace com.garvilin.WeatherTyping.model.player
     InputMethodVersion = CurrentInputMethod.Version,
     InputMethodWeight = CurrentInputMethod.Weight
    };
-   var customwriter = new input.KeyCustomWriter();
-   byte[] b = customwriter.Write(CurrentInputMethod.KeyFilter, CurrentKeyCustom);
-   message.KeyCustom = b;
-   var inputcustomwriter = new input.InputCustomWriter();
-   byte[] binput = inputcustomwriter.Write(CurrentInputCustom);
-   message.InputCustom = binput;
+   message.KeyCustom = new input.KeyCustomWriter().Write(CurrentInputMethod.KeyFilter, CurrentKeyCustom);
+   message.InputCustom = new input.InputCustomWriter().Write(CurrentInputCustom);
 
    message.InputKeyboardName = CurrentKeyboard.Name;
    message.InputKeyboardAuthor = CurrentKeyboard.Author;

@@ -18,8 +18,7 @@ namespace com.garvilin.WeatherTyping.model.ranking {
 		public async Task Init() {
 			var http = game.WeatherTypingApplication.Instance.Http;
 			http.Init();
-			bool r = await http.Execute(RankingSelectURL, "GET");
-			if (!r) {
+			if (!await http.Execute(RankingSelectURL, "GET")) {
 				LogWriter.Instance.Out("WTRankingManager.Init: " + http.Message);
 				throw new Exception(http.Message);
 			}
@@ -36,8 +35,7 @@ namespace com.garvilin.WeatherTyping.model.ranking {
 			http.Init();
 			http.Accept = "application/xml";
 			string getURL = _rankingURL + "rankings?" + "offset=" + offset + "&limit=" + limit + "&order=" + order;
-			bool r = await http.Execute(getURL, "GET");
-			if (!r) {
+			if (!await http.Execute(getURL, "GET")) {
 				LogWriter.Instance.Out("WTRankingManager.getRankings: " + http.Message);
 				throw new Exception(http.Message);
 			}
@@ -86,8 +84,7 @@ namespace com.garvilin.WeatherTyping.model.ranking {
 			XDocument xml = new XDocument(new XDeclaration("1.0", "UTF-8", "yes"));
 			xml.Add(root);
 			http.ReqData = xml.Declaration + Environment.NewLine + xml.ToString();
-			bool r = await http.Execute(registURL, "PUT");
-			if (!r) {
+			if (!await http.Execute(registURL, "PUT")) {
 				if (http.Code == 401) {
 					throw new Exception(ResourceManager.Instance.GetString("ErrorNoUser"));
 				}
@@ -112,8 +109,7 @@ namespace com.garvilin.WeatherTyping.model.ranking {
 			XDocument xml = new XDocument(new XDeclaration("1.0", "UTF-8", "yes"));
 			xml.Add(root);
 			http.ReqData = xml.Declaration + Environment.NewLine + xml.ToString();
-			bool r = await http.Execute(createURL, "PUT");
-			if (!r) {
+			if (!await http.Execute(createURL, "PUT")) {
 				if (http.Code == 409) {
 					throw new Exception(ResourceManager.Instance.GetString("ErrorUserExist"));
 				}
@@ -138,8 +134,7 @@ namespace com.garvilin.WeatherTyping.model.ranking {
 			XDocument xml = new XDocument(new XDeclaration("1.0", "UTF-8", "yes"));
 			xml.Add(root);
 			http.ReqData = xml.Declaration + Environment.NewLine + xml.ToString();
-			bool r = await http.Execute(changeURL, "PUT");
-			if (!r) {
+			if (!await http.Execute(changeURL, "PUT")) {
 				LogWriter.Instance.Out("WTRankingManager.ChangeUser: " + http.Message);
 				if (http.Code == 401) {
 					throw new Exception(ResourceManager.Instance.GetString("ErrorUserAuth"));

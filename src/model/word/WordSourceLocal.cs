@@ -18,7 +18,7 @@ namespace com.garvilin.WeatherTyping.model.word {
 			: base() {
 			Words = new ObservableCollection<ObservableCollection<ISmartListItem>>();
 		}
-		public static void GetWordList(System.Collections.Generic.List<string> filenames, System.Collections.Generic.List<int> indexMap) {
+		public static void GetWordList(List<string> filenames, List<int> indexMap) {
 			string root = PathManager.GetWritePath();
 			Folder folder = new Folder(System.IO.Path.Combine(root, ResourceManager.Instance.GetString("FolderWord")));
 			var files = folder.ListFiles("*.txt").Concat(folder.ListFiles("*.xml"));
@@ -40,9 +40,9 @@ namespace com.garvilin.WeatherTyping.model.word {
 				if (part.Count == 0)
 					continue;
 				ulong seed = 0;
-				long e = com.garvilin.Common.CommonNative.Instance.Functions.random(ref seed);
-				if (e != 0) {
-					LogWriter.Instance.Out("WordSourceLocal: rand error[" + e.ToString("x") + "]");
+				long ret = com.garvilin.Common.CommonNative.Instance.Functions.random(ref seed);
+				if (ret != 0) {
+					LogWriter.Instance.Out("WordSourceLocal: rand error[" + ret.ToString("x") + "]");
 					throw new System.Exception(ResourceManager.Instance.GetString("ErrorMakeWord"));
 				}
 				int i = (int)(seed % (ulong)part.Count);
@@ -71,9 +71,9 @@ namespace com.garvilin.WeatherTyping.model.word {
 			buf.Append(Author + " ");
 			foreach (ObservableCollection<ISmartListItem> part in Words) {
 				foreach (ISmartListItem w in part) {
-					Words.Word wo = w as Words.Word;
-					buf.Append(wo.Kanji + " ");
-					buf.Append(wo.Hira + " ");
+					Words.Word word = w as Words.Word;
+					buf.Append(word.Kanji + " ");
+					buf.Append(word.Hira + " ");
 				}
 			}
 			return Encoding.UTF8.GetBytes(buf.ToString());

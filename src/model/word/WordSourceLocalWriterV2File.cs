@@ -51,14 +51,14 @@ namespace com.garvilin.WeatherTyping.model.word
 					var parts = ws.Words.Select(part =>
 						new XElement("Part",
 							part.OrderBy(word => ((Words.Word)word).Hira).Select(word =>
-							new XElement("Word", new XElement[2]{
+							new XElement("Word",
 								new XElement("Display", ((Words.Word)word).Kanji),
 								new XElement("Characters", ((Words.Word)word).Hira)
-							}))
+							))
 						));
 
 					var doc = new XDocument(new XDeclaration("1.0", "UTF-8", "yes"));
-					doc.Add(new XElement("Words", new object[]{
+					doc.Add(new XElement("Words",
 						new XAttribute("Version",xml_version),
 						new XElement("Name",ws.Name),
 						new XElement("Author",ws.Author),
@@ -66,7 +66,7 @@ namespace com.garvilin.WeatherTyping.model.word
 						new XElement("Memo",ws.Memo),
 						new XElement("Signature",ws.Sign(key)),
 						parts
-					}));
+					));
 					doc.Save(fs);
 				}
 			}

@@ -62,7 +62,7 @@ namespace com.garvilin.WeatherTyping.model.word
 				}
 			}
 
-			return (Word)_current.Current;
+			return _current.Current;
 		}
 
 		// 独自クリア
