@@ -89,7 +89,7 @@ namespace com.garvilin.WeatherTyping
 			}
 			else
 			{
-				LogWriter.Instance.Level = LogWriter.LogLevel.Inform;
+				LogWriter.Instance.Level = LogWriter.LogLevel.INFORMATION;
 			}
 
 			// 資源をコピー
@@ -101,7 +101,7 @@ namespace com.garvilin.WeatherTyping
 			}
 			catch(Exception e)
 			{
-				LogWriter.Instance.Out("Can't read or write resource " + PathManager.GetWritePath(), LogWriter.LogLevel.Inform);
+				LogWriter.Instance.Out("Can't read or write resource " + PathManager.GetWritePath(), LogWriter.LogLevel.INFORMATION);
 				LogWriter.Instance.StackTrace(e);
 				Destroy();
 				this.Shutdown();
@@ -118,7 +118,7 @@ namespace com.garvilin.WeatherTyping
 			}
 			catch (Exception e)
 			{
-				LogWriter.Instance.Out("Read config error: " + e.Message, LogWriter.LogLevel.Inform);
+				LogWriter.Instance.Out("Read config error: " + e.Message, LogWriter.LogLevel.INFORMATION);
 				MessageBox.Show(e.Message);
 				Destroy();
 				this.Shutdown();
@@ -163,7 +163,7 @@ namespace com.garvilin.WeatherTyping
 				}
 				catch (Exception e)
 				{
-					LogWriter.Instance.Out("Read config error: " + e.Message, LogWriter.LogLevel.Inform);
+					LogWriter.Instance.Out("Read config error: " + e.Message, LogWriter.LogLevel.INFORMATION);
 				}
 			}
 		}

@@ -123,7 +123,7 @@ namespace com.garvilin.WeatherTyping
 				// localized message.
 				if (errorCode != 0)
 				{
-					LogWriter.Instance.Out("MainWindow:InitApp:" + errorCode.ToString("x"), LogWriter.LogLevel.Inform);
+					LogWriter.Instance.Out("MainWindow:InitApp:" + errorCode.ToString("x"), LogWriter.LogLevel.INFORMATION);
 					throw new Exception(ResourceManager.Instance.GetString("ErrorInitApp"));
 				}
 
@@ -165,7 +165,7 @@ namespace com.garvilin.WeatherTyping
 			}
 			catch (Exception ex)
 			{
-				LogWriter.Instance.Out("MainWindow.InitApp[" + ex.Message + "]", LogWriter.LogLevel.Inform);
+				LogWriter.Instance.Out("MainWindow.InitApp[" + ex.Message + "]", LogWriter.LogLevel.INFORMATION);
 				message = ex.Message;
 			}
 			// Any setup failure is shown to the user, and then the process ends directly with exit
@@ -191,25 +191,25 @@ namespace com.garvilin.WeatherTyping
 
 			ShowKeyArray(KeyArrayAction.Hide);
 
-			LogWriter.Instance.Out("MainWindow:OnClosing start", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:OnClosing start", LogWriter.LogLevel.DEBUG);
 			if (_app != null)
 			{
 				// 起動終了
 				if (_app.Started == true)
 				{
-					LogWriter.Instance.Out("MainWindow:Call End", LogWriter.LogLevel.Debug);
+					LogWriter.Instance.Out("MainWindow:Call End", LogWriter.LogLevel.DEBUG);
 					// 終了
 					_app.End(new ApplicationBase.EndCallback(EndCallback));
 					// 画面終了は後回し
 					e.Cancel = true;
 
-					LogWriter.Instance.Out("MainWindow:Close Pending", LogWriter.LogLevel.Debug);
+					LogWriter.Instance.Out("MainWindow:Close Pending", LogWriter.LogLevel.DEBUG);
 					return;
 				}
 				// 初期化終了
 				else if (_app.Initialized == true)
 				{
-					LogWriter.Instance.Out("MainWindow:Call Destroy", LogWriter.LogLevel.Debug);
+					LogWriter.Instance.Out("MainWindow:Call Destroy", LogWriter.LogLevel.DEBUG);
 					_app.DestroyApp(new ApplicationBase.EndCallback(DestroyCallback));
 				}
 			}
@@ -222,26 +222,26 @@ namespace com.garvilin.WeatherTyping
 				CommonNative.Instance = null;
 			}
 
-			LogWriter.Instance.Out("MainWindow:OnClosing end", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:OnClosing end", LogWriter.LogLevel.DEBUG);
 		}
 
 		private void EndCallback()
 		{
-			LogWriter.Instance.Out("MainWindow:EndCallback Start", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:EndCallback Start", LogWriter.LogLevel.DEBUG);
 
 			// 終了
-			LogWriter.Instance.Out("MainWindow:Call Destroy", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:Call Destroy", LogWriter.LogLevel.DEBUG);
 			_app.DestroyApp(null);
 
 			Reclose();
-			LogWriter.Instance.Out("MainWindow:EndCallback End", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:EndCallback End", LogWriter.LogLevel.DEBUG);
 		}
 
 		private void DestroyCallback()
 		{
-			LogWriter.Instance.Out("MainWindow:DestroyCallback start", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:DestroyCallback start", LogWriter.LogLevel.DEBUG);
 			Reclose();
-			LogWriter.Instance.Out("MainWindow:DestroyCallback end", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:DestroyCallback end", LogWriter.LogLevel.DEBUG);
 		}
 
 		/// <summary>
@@ -250,7 +250,7 @@ namespace com.garvilin.WeatherTyping
 		/// </summary>
 		private async void Reclose()
 		{
-			LogWriter.Instance.Out("MainWindow:Close again", LogWriter.LogLevel.Debug);
+			LogWriter.Instance.Out("MainWindow:Close again", LogWriter.LogLevel.DEBUG);
 			_app = null;
 			// 閉じ直し
 			_closing = true;

@@ -209,7 +209,7 @@ namespace com.garvilin.WeatherTyping.view
                 string result = test;
                 if (check != null && !result.Equals(check, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    LogWriter.Instance.Out("PageRankingItem: OnReplay: Wrong Replay Data", LogWriter.LogLevel.Error);
+                    LogWriter.Instance.Out("PageRankingItem: OnReplay: Wrong Replay Data", LogWriter.LogLevel.ERROR);
                     throw new Exception(ResourceManager.Instance.GetString("ErrorReplayOpen"));
                 }
             }

@@ -190,12 +190,12 @@ namespace com.garvilin.WeatherTyping.view
                 {
                     File delfile = new File(file);
                     delfile.Delete();
-                    LogWriter.Instance.Out("PageRankingLocal: del: " + file, LogWriter.LogLevel.Info);
+                    LogWriter.Instance.Out("PageRankingLocal: del: " + file, LogWriter.LogLevel.INFORMATION);
                 }
             }
             catch (IOException e)
             {
-                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.ERROR);
             }
         }
 
@@ -302,7 +302,7 @@ namespace com.garvilin.WeatherTyping.view
 
             catch (Exception e)
             {
-                LogWriter.Instance.Out("HistoryReader:Read:" + e.ToString(), LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("HistoryReader:Read:" + e.ToString(), LogWriter.LogLevel.ERROR);
                 WeatherTypingApplication.Instance.OnError(e.Message);
             }
         }
@@ -723,12 +723,12 @@ namespace com.garvilin.WeatherTyping.view
                     // it through RestoreReplay. Files still carrying the deletion extension are
                     // removed for good in Commit.
                     file.Rename(newpath);
-                    LogWriter.Instance.Out("PageRankingLocal: " + path + " -> " + newpath, LogWriter.LogLevel.Info);
+                    LogWriter.Instance.Out("PageRankingLocal: " + path + " -> " + newpath, LogWriter.LogLevel.INFORMATION);
                 }
             }
             catch (IOException e)
             {
-                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.ERROR);
             }
         }
 
@@ -754,11 +754,11 @@ namespace com.garvilin.WeatherTyping.view
                 // file.
                 File file = new File(newpath);
                 file.Rename(path);
-                LogWriter.Instance.Out("PageRankingLocal: " + newpath + " -> " + path, LogWriter.LogLevel.Info);
+                LogWriter.Instance.Out("PageRankingLocal: " + newpath + " -> " + path, LogWriter.LogLevel.INFORMATION);
             }
             catch (IOException e)
             {
-                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.ERROR);
             }
         }
 
@@ -800,11 +800,11 @@ namespace com.garvilin.WeatherTyping.view
                 // Overwrite is false, so a replay that already exists at the destination is kept
                 // and the IOException is logged, not shown to the user.
                 System.IO.File.Copy(sourcePath, destPath, false);
-                LogWriter.Instance.Out("PageRankingLocal: " + sourcePath + " -> " + destPath, LogWriter.LogLevel.Info);
+                LogWriter.Instance.Out("PageRankingLocal: " + sourcePath + " -> " + destPath, LogWriter.LogLevel.INFORMATION);
             }
             catch (IOException e)
             {
-                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("PageRankingLocal: " + e.Message, LogWriter.LogLevel.ERROR);
             }
         }
 

@@ -108,7 +108,7 @@ namespace com.garvilin.WeatherTyping.view
             {
                 // Errors are logged and shown in Message. Execution continues, so the mutex is
                 // released and the columns are still set up.
-                LogWriter.Instance.Out("Get Ranking Failed [" + e.Message + "]", LogWriter.LogLevel.Error);
+                LogWriter.Instance.Out("Get Ranking Failed [" + e.Message + "]", LogWriter.LogLevel.ERROR);
                 Message = ResourceManager.Instance.GetString("ErrorWebRanking") + e.Message;
             }
 

@@ -179,7 +179,7 @@ namespace com.garvilin.WeatherTyping.view
     {
       if (key == (int)SettingManager.KeyType.Back || key == (int)SettingManager.KeyType.Start)
       {
-        LogWriter.Instance.Out("Application: result end", LogWriter.LogLevel.Information);
+        LogWriter.Instance.Out("Application: result end", LogWriter.LogLevel.INFORMATION);
         End();
       }
       return true;

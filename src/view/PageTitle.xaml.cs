@@ -206,7 +206,7 @@ namespace com.garvilin.WeatherTyping.view
             }
             catch (Exception e)
             {
-                LogWriter.Instance.Out("PageTitle: OnMenu: error[" + e.Message + "]", LogWriter.LogLevel.ERR);
+                LogWriter.Instance.Out("PageTitle: OnMenu: error[" + e.Message + "]", LogWriter.LogLevel.ERROR);
                 WeatherTypingApplication.Instance.OnError(e.Message);
             }
         }

@@ -281,7 +281,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
         }
         public override ExecCommand OnKey(Player player, int key, CommandItem.Result result, ref bool nextword, ref bool remove)
         {
-            LogWriter.Instance.Out(player.Name + ":input[" + key + "]", LogWriter.LogLevel.Debug);
+            LogWriter.Instance.Out(player.Name + ":input[" + key + "]", LogWriter.LogLevel.DEBUG);
             // Key code 407 ends the round before the retired check, so it works even for a retired
             // player.
             if (key == 407)
@@ -296,7 +296,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
             // caller to move to the next word.
             if (player.Input(key, result))
             {
-                LogWriter.Instance.Out("player[" + player.Name + "] accept 1 char", LogWriter.LogLevel.Debug);
+                LogWriter.Instance.Out("player[" + player.Name + "] accept 1 char", LogWriter.LogLevel.DEBUG);
                 if (player.IsAccept())
                 {
                     player.CompleteWord();
@@ -310,7 +310,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
                 // accepted.
                 if (!player.IsAccept())
                 {
-                    LogWriter.Instance.Out("player[" + player.Name + "] 1 miss " + key, LogWriter.LogLevel.Info);
+                    LogWriter.Instance.Out("player[" + player.Name + "] 1 miss " + key, LogWriter.LogLevel.INFORMATION);
                 }
             }
             return new ExecCommand(CommandItem.Kind.none, 0, CommandItem.Result.None);
@@ -335,7 +335,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
             if (command == CommandItem.Kind.back)
             {
                 WeatherTypingApplication.Instance.PlaySound("click");
-                LogWriter.Instance.Out("player[" + player.Name + "] end", LogWriter.LogLevel.Info);
+                LogWriter.Instance.Out("player[" + player.Name + "] end", LogWriter.LogLevel.INFORMATION);
                 end = true;
             }
             return new ExecCommand(CommandItem.Kind.none, 0, CommandItem.Result.None);

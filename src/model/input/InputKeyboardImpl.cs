@@ -101,17 +101,17 @@ namespace com.garvilin.WeatherTyping.model.input
   {
    if (string.IsNullOrEmpty(Name))
    {
-    LogWriter.Instance.Out("Loading InputKeyboard error. No Name.", LogWriter.LogLevel.Error);
+    LogWriter.Instance.Out("Loading InputKeyboard error. No Name.", LogWriter.LogLevel.ERROR);
     return false;
    }
    if (string.IsNullOrEmpty(Author))
    {
-    LogWriter.Instance.Out("Loading InputKeyboard error. " + Name + ":No Author.", LogWriter.LogLevel.Error);
+    LogWriter.Instance.Out("Loading InputKeyboard error. " + Name + ":No Author.", LogWriter.LogLevel.ERROR);
     return false;
    }
    if (Version < 0)
    {
-    LogWriter.Instance.Out("Loading InputKeyboard error. " + Name + ":No Version.", LogWriter.LogLevel.Error);
+    LogWriter.Instance.Out("Loading InputKeyboard error. " + Name + ":No Version.", LogWriter.LogLevel.ERROR);
     return false;
    }
    return true;
@@ -121,14 +121,14 @@ namespace com.garvilin.WeatherTyping.model.input
    var key = KnownSignature.GetPublicKey(Author);
    if (key == null)
    {
-    LogWriter.Instance.Out("Loading InputKeyboard: Unknown Author:" + Author, LogWriter.LogLevel.Error);
+    LogWriter.Instance.Out("Loading InputKeyboard: Unknown Author:" + Author, LogWriter.LogLevel.ERROR);
     return true;
    }
    if (InputKeyboardFactory.IsDevMode == false)
    {   
     if (!key.Verify(GetBinary(), Signature))
     {
-     LogWriter.Instance.Out("Loading InputKeyboard error. Invalid signature", LogWriter.LogLevel.Error);
+     LogWriter.Instance.Out("Loading InputKeyboard error. Invalid signature", LogWriter.LogLevel.ERROR);
      return false;
     }
    }

@@ -39,7 +39,7 @@ namespace com.garvilin.WeatherTyping.model.input
             // Version Check
             if (version > xml_version)
             {
-                LogWriter.Instance.Out("Loading InputKeyboard error. version[" + version + "]", LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("Loading InputKeyboard error. version[" + version + "]", LogWriter.LogLevel.ERROR);
                 throw new IOException(ResourceManager.Instance.GetString("ErrorInputKeyboardNew"));
             }
 
@@ -89,7 +89,7 @@ namespace com.garvilin.WeatherTyping.model.input
             }
             catch (System.Exception ex)
             {
-                LogWriter.Instance.Out("Loading InputKeyboard error. " + ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("Loading InputKeyboard error. " + ex.Message, LogWriter.LogLevel.ERROR);
                 LogWriter.Instance.StackTrace(ex);
                 throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginLoad"), inputKeyboard.Name, ex.Message));
             }

@@ -64,7 +64,7 @@ namespace com.garvilin.WeatherTyping.model.input
             }
             catch (IOException ex)
             {
-                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.ERROR);
                 throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginLoad"), inputKeyboard.Name, ex.Message));
             }
         }

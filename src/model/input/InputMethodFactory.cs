@@ -118,7 +118,7 @@ namespace com.garvilin.WeatherTyping.model.input
             {
                 // モジュールなし
                 inputMethod.KeyFilter = null;
-                LogWriter.Instance.Out("No plugin module: " + path, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("No plugin module: " + path, LogWriter.LogLevel.ERROR);
                 return;
             }
 
@@ -134,7 +134,7 @@ namespace com.garvilin.WeatherTyping.model.input
             {
                 // モジュールなし
                 inputMethod.InputFilter = null;
-                LogWriter.Instance.Out("No plugin module: " + path, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("No plugin module: " + path, LogWriter.LogLevel.ERROR);
                 return;
             }
 
@@ -159,7 +159,7 @@ namespace com.garvilin.WeatherTyping.model.input
             {
                 if (!inputMethod.CheckSignature())
                 {
-                    LogWriter.Instance.Out("Invalid signature InputMethod:" + inputMethod.Name, LogWriter.LogLevel.err);
+                    LogWriter.Instance.Out("Invalid signature InputMethod:" + inputMethod.Name, LogWriter.LogLevel.ERROR);
                     inputMethod.KeyFilter = null;
                     inputMethod.InputFilter = null;
                     return;
@@ -186,12 +186,12 @@ namespace com.garvilin.WeatherTyping.model.input
             }
             catch (System.IO.IOException ex)
             {
-                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.ERROR);
                 throw ex;
             }
             catch (System.Exception ex)
             {
-                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out(ex.Message, LogWriter.LogLevel.ERROR);
                 throw new Exception(ResourceManager.Instance.GetString("ErrorInputMethodCorrupt") + "0");
             }
         }

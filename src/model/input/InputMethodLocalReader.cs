@@ -38,7 +38,7 @@ namespace com.garvilin.WeatherTyping.model.input
             // Version Check
             if (version > xml_version)
 			{
-                LogWriter.Instance.Out("Loading InputMethod error. version[" + version + "]", LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("Loading InputMethod error. version[" + version + "]", LogWriter.LogLevel.ERROR);
                 throw new IOException(ResourceManager.Instance.GetString("ErrorInputMethodNew"));
 			}
 
@@ -103,7 +103,7 @@ namespace com.garvilin.WeatherTyping.model.input
             }
             catch (Exception ex)
             {
-                LogWriter.Instance.Out("Loading InputMethod error. " + ex.Message, LogWriter.LogLevel.err);
+                LogWriter.Instance.Out("Loading InputMethod error. " + ex.Message, LogWriter.LogLevel.ERROR);
                 LogWriter.Instance.StackTrace(ex);
                 throw new Exception(string.Format(ResourceManager.Instance.GetString("ErrorPluginLoad"), inputMethod.Name, ex.Message));
             }

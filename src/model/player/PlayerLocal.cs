@@ -181,7 +181,7 @@ namespace com.garvilin.WeatherTyping.model.player
   public override void CancelWord()
   {
    base.CancelWord();
-   LogWriter.Instance.Out("m_inputdata [" + _inputdata.Count + "] discarded", LogWriter.LogLevel.Debug);
+   LogWriter.Instance.Out("m_inputdata [" + _inputdata.Count + "] discarded", LogWriter.LogLevel.DEBUG);
    _inputdata.Clear();
    StartTime = 0;
    EndTime = 0;

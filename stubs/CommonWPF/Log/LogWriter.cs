@@ -11,15 +11,15 @@ namespace com.garvilin.Common.Log
 	public class LogWriter
 	{
 		/// <summary>
-		/// ログレベル（同じ順位の別名を含む）
+		/// ログレベル
 		/// </summary>
 		public enum LogLevel
 		{
 			Trace = 0,
 			DEBUG2 = 1,
-			Debug = 2, DEBUG = 2,
-			Inform = 3, Info = 3, Information = 3, INFORMATION = 3,
-			Error = 4, ERROR = 4, ERR = 4, err = 4,
+			DEBUG = 2,
+			INFORMATION = 3,
+			ERROR = 4,
 			FatalError = 5,
 		}
 
@@ -32,11 +32,11 @@ namespace com.garvilin.Common.Log
 			set { _instance = value ?? new LogWriter(); }
 		}
 
-		public LogLevel Level { get; set; } = LogLevel.Inform;
+		public LogLevel Level { get; set; } = LogLevel.INFORMATION;
 
 		public void Out(string message)
 		{
-			Out(message, LogLevel.Inform);
+			Out(message, LogLevel.INFORMATION);
 		}
 
 		public void Out(string message, LogLevel level)
@@ -53,7 +53,7 @@ namespace com.garvilin.Common.Log
 
 		public void StackTrace(Exception e)
 		{
-			Out(e == null ? "" : e.ToString(), LogLevel.Error);
+			Out(e == null ? "" : e.ToString(), LogLevel.ERROR);
 		}
 
 		protected virtual void Write(string line)
