@@ -389,10 +389,10 @@ namespace com.garvilin.WeatherTyping.game
             P2PMessageBuilder.AddFactory(1, new P2PMessageAddPlayerFactory());
             P2PMessageBuilder.AddFactory(2, new P2PMessageRemovePlayerFactory());
             P2PMessageBuilder.AddFactory(255, new P2PMessageErrorFactory());
-            P2PMessageBuilder.AddFactory(3, new P2PMessageGameInfoFactory());
-            P2PMessageBuilder.AddFactory(4, new P2PMessagePlayerInfoFactory());
-            P2PMessageBuilder.AddFactory(5, new P2PMessageActionFactory());
-            P2PMessageBuilder.AddFactory(6, new P2PMessageWordFactory());
+            P2PMessageBuilder.AddFactory(P2PMessageGameInfo.MessageType, new P2PMessageGameInfoFactory());
+            P2PMessageBuilder.AddFactory(P2PMessagePlayerInfo.MessageType, new P2PMessagePlayerInfoFactory());
+            P2PMessageBuilder.AddFactory(P2PMessageAction.MessageType, new P2PMessageActionFactory());
+            P2PMessageBuilder.AddFactory(P2PMessageWord.MessageType, new P2PMessageWordFactory());
 
             Sound s;
             s = new SoundNative();
@@ -955,7 +955,7 @@ namespace com.garvilin.WeatherTyping.game
                             }
                             // Key code 407 is not typed into the word. It is passed on with
                             // Result.End instead.
-                            if (command.Key == 407)
+                            if (command.Key == (int)WTKeyCode.KEY_ESCAPE)
                             {
                                 if (VersionWeatherTyping.InstanceApp.IMPlugin())
                                 {
@@ -984,7 +984,7 @@ namespace com.garvilin.WeatherTyping.game
                                 {
                                     result = CommandItem.Result.None;
                                 }
-                                else if (command.Key == 407)
+                                else if (command.Key == (int)WTKeyCode.KEY_ESCAPE)
                                 {
                                     result = CommandItem.Result.End;
                                 }
@@ -994,7 +994,7 @@ namespace com.garvilin.WeatherTyping.game
                                     result = CommandItem.Result.Miss;
                                 }
                             }
-                            if (command.Type == CommandItem.Kind.key && command.Key != 407)
+                            if (command.Type == CommandItem.Kind.key && command.Key != (int)WTKeyCode.KEY_ESCAPE)
                             {
                                 duplicate = true;
                             }
@@ -1172,10 +1172,10 @@ namespace com.garvilin.WeatherTyping.game
                 if (gamestate != null)
                 {
                     // Page navigation must happen on the UI thread.
-                    Application.Current.Dispatcher.Invoke((System.Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         this._navigator.Navigate(gamestate.GeneratePage());
-                    }));
+                    });
                 }
             }
             if (gamestate == GameStateGame.Instance)
@@ -1301,32 +1301,31 @@ namespace com.garvilin.WeatherTyping.game
             historyitem.Words = WeatherTypingConfig.Instance.RuleTmp.Words;
             foreach (Player player in _players)
             {
-                Common.UI.ISmartListItem playerscoreitem = new HistoryItem.PlayerScore();
-                historyitem.PlayerScores.Add(playerscoreitem);
-                HistoryItem.PlayerScore playerscore = (HistoryItem.PlayerScore)playerscoreitem;
+                HistoryItem.PlayerScore playerscore = new HistoryItem.PlayerScore();
+                historyitem.PlayerScores.Add(playerscore);
                 playerscore.PlayerType = player.GetKindName();
                 playerscore.Name = player.Name;
                 playerscore.Color = player.PlayerColor;
-                double k = 0;
+                double speed = 0;
                 if (player.Totaltime != 0)
                 {
                     // Speed is inputs per minute before SPEED_ADJUST. For example, 300 inputs over
                     // 60000 ms gives 300. A total time of zero leaves the speed at 0.
-                    k = (60000.0 * player.InputType) / player.Totaltime;
-                    k *= History.SPEED_ADJUST;
+                    speed = (60000.0 * player.InputType) / player.Totaltime;
+                    speed *= History.SPEED_ADJUST;
                 }
-                playerscore.Speed = (int)k;
+                playerscore.Speed = (int)speed;
                 playerscore.SpeedHistory = player.SpeedHistory;
 
-                double a = 0;
+                double accuracy = 0;
                 if (player.InputType + player.Miss != 0)
                 {
                     // Accuracy is the percentage of correct inputs, truncated to an int. For
                     // example, 90 inputs with 10 misses gives 90. When there are neither inputs
                     // nor misses it stays 0.
-                    a = ((double)100 * player.InputType) / (player.InputType + player.Miss);
+                    accuracy = ((double)100 * player.InputType) / (player.InputType + player.Miss);
                 }
-                playerscore.Accuracy = (int)a;
+                playerscore.Accuracy = (int)accuracy;
                 playerscore.AccuracyHistory = player.AccuracyHistory;
                 playerscore.Complete = player.Complete;
                 playerscore.CompleteHistory = player.CompleteHistory;
@@ -1950,7 +1949,7 @@ namespace com.garvilin.WeatherTyping.game
                 // 16-23 the command kind and bits 24-31 the result. For example, 0x01020041
                 // decodes to result 1, kind 2 and key 0x41. The sending side has to use the same
                 // layout.
-                actions.Add(new ExecCommand((CommandItem.Kind)Enum.ToObject(typeof(CommandItem.Kind), (0xFF & message.Input[i] >> 16)), 0xFFFF & message.Input[i], (CommandItem.Result)Enum.ToObject(typeof(CommandItem.Result), (0xFF & message.Input[i] >> 24))));
+                actions.Add(new ExecCommand((CommandItem.Kind)(0xFF & message.Input[i] >> 16), 0xFFFF & message.Input[i], (CommandItem.Result)(0xFF & message.Input[i] >> 24)));
             }
             player.AddActions(actions);
             player.AddTotalTime(message.Time);
@@ -2028,9 +2027,9 @@ namespace com.garvilin.WeatherTyping.game
                 // The first rule entry gives the entry count, capped at the array length, and the
                 // copy includes that count entry itself. For example, [3, 10, 20, 30, 40] copies
                 // [3, 10, 20].
-                int num = ruleCount > 0 ? Math.Min(message.Rule[0], ruleCount) : 0;
+                int copyCount = ruleCount > 0 ? Math.Min(message.Rule[0], ruleCount) : 0;
                 List<int> table = new List<int>();
-                for (int i = 0; i < num; ++i)
+                for (int i = 0; i < copyCount; ++i)
                 {
                     table.Add(message.Rule[i]);
                 }
@@ -2101,19 +2100,19 @@ namespace com.garvilin.WeatherTyping.game
             }
 
             // Currentインプットメソッドの取得
-            InputMethod currentimputmethod = InputMethodFactory.Find(message.InputMethodAuthor, message.InputMethodName, message.InputMethodVersion);
-            if (currentimputmethod == null)
+            InputMethod currentinputmethod = InputMethodFactory.Find(message.InputMethodAuthor, message.InputMethodName, message.InputMethodVersion);
+            if (currentinputmethod == null)
             {
                 LogWriter.Instance.Out("Application: No InputMethod[" + message.InputMethodAuthor + "," + message.InputMethodName + "," + message.InputMethodVersion + "]", LogWriter.LogLevel.ERROR);
                 throw new Exception(String.Format(ResourceManager.Instance.GetString("ErrorNoInputMethod"), player.Name, message.InputMethodName));
             }
             else
             {
-                LogWriter.Instance.Out("Application: Player[" + player.Name + "] InputMethod[" + currentimputmethod.ID + "]", LogWriter.LogLevel.DEBUG);
+                LogWriter.Instance.Out("Application: Player[" + player.Name + "] InputMethod[" + currentinputmethod.ID + "]", LogWriter.LogLevel.DEBUG);
             }
 
-            IKeyCustom keycustom = currentimputmethod.KeyFilter.CreateKeyCustom();
-            IInputCustom inputcustom = currentimputmethod.InputFilter.CreateInputCustom();
+            IKeyCustom keycustom = currentinputmethod.KeyFilter.CreateKeyCustom();
+            IInputCustom inputcustom = currentinputmethod.InputFilter.CreateInputCustom();
 
             // Plugin custom objects must derive from MarshalByRefObject. Otherwise the player is
             // rejected with an exception before the peer's settings are read into them.
@@ -2123,14 +2122,14 @@ namespace com.garvilin.WeatherTyping.game
                 throw new Exception(String.Format(ResourceManager.Instance.GetString("ErrorPluginSecurity"), message.InputMethodName));
             }
 
-            (new KeyCustomReader()).Read(currentimputmethod.KeyFilter, keycustom, message.KeyCustom);
+            (new KeyCustomReader()).Read(currentinputmethod.KeyFilter, keycustom, message.KeyCustom);
             (new InputCustomReader()).Read(inputcustom, message.InputCustom);
 
             // キーボード情報
             InputKeyboardImpl currentkeyboard = InputKeyboardFactory.Find(message.InputKeyboardAuthor, message.InputKeyboardName, message.InputKeyboardVersion);
 
             _inputCustoms.Add(inputcustom);
-            player.InitInputMethod(currentimputmethod, keycustom, inputcustom, currentkeyboard);
+            player.InitInputMethod(currentinputmethod, keycustom, inputcustom, currentkeyboard);
             LogWriter.Instance.Out("InputMethod Config", LogWriter.LogLevel.DEBUG);
 
             // インプットキーボード取得
@@ -2300,7 +2299,7 @@ namespace com.garvilin.WeatherTyping.game
             if (_localplayer.CurrentInputMethod == null)
                 return;
 
-            IntPtr pBuffer = new IntPtr(0);
+            IntPtr pBuffer = IntPtr.Zero;
             int PollNum = 0;
             Common.CommonNative.Instance.Functions.getKeyboard(ref pBuffer, ref PollNum);
             for (int i = 0; i < PollNum; ++i)
@@ -2394,10 +2393,10 @@ namespace com.garvilin.WeatherTyping.game
                             {
                                 if (_localplayer.GetState() != GameStateCount.Instance)
                                 {
-                                    foreach (int key2 in keys)
+                                    foreach (int convertedKey in keys)
                                     {
-                                        OnKey(key2);
-                                        LogWriter.Instance.Out(_localplayer.Name + ": event[" + key2.ToString() + "] occured", LogWriter.LogLevel.DEBUG2);
+                                        OnKey(convertedKey);
+                                        LogWriter.Instance.Out(_localplayer.Name + ": event[" + convertedKey.ToString() + "] occured", LogWriter.LogLevel.DEBUG2);
                                     }
                                 }
                             }
@@ -2506,10 +2505,10 @@ namespace com.garvilin.WeatherTyping.game
             // The sound name must be one registered in OnInitApp. The dictionary indexer throws
             // for any other name.
             if (_sounds[name] != null)
-                Application.Current.Dispatcher.Invoke((System.Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     _sounds[name].Play();
-                }));
+                });
         }
     }
 }

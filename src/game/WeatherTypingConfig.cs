@@ -643,10 +643,10 @@ namespace com.garvilin.WeatherTyping.game
       }
 
       // プレイヤーの入力方式を選択する
-      var iim = InputMethodFactory.InputMethods.Where(x => (x.Author == inputMethodAuthor && x.Name == inputMethodName && x.Version == inputMethodVersion));
+      var matchingInputMethods = InputMethodFactory.InputMethods.Where(x => (x.Author == inputMethodAuthor && x.Name == inputMethodName && x.Version == inputMethodVersion));
       // With no exact author, name and version match, the English culture gets QwertyEN version 1
       // and every other culture gets QwertyJP version 1.
-      if (iim.Count() == 0)
+      if (matchingInputMethods.Count() == 0)
       {
         if (_language.Name == "en-US")
           UserInputMethod = InputMethodFactory.Find(KnownSignature.GarvilinSystem, "QwertyEN", 1);
@@ -654,7 +654,7 @@ namespace com.garvilin.WeatherTyping.game
           UserInputMethod = InputMethodFactory.Find(KnownSignature.GarvilinSystem, "QwertyJP", 1);
       }
       else
-        UserInputMethod = iim.First();
+        UserInputMethod = matchingInputMethods.First();
 
       // CPUの入力方式を選択する
       String inputMethodCPU = GetString("Game", "InputMethodCPU", "");
@@ -676,8 +676,8 @@ namespace com.garvilin.WeatherTyping.game
           }
         }
 
-        var iimc = InputMethodFactory.InputMethods.Where(x => (x.Author == inputMethodCPUAuthor && x.Name == inputMethodCPUName && x.Version == inputMethodCPUVersion));
-        if (iimc.Count() == 0)
+        var matchingCPUInputMethods = InputMethodFactory.InputMethods.Where(x => (x.Author == inputMethodCPUAuthor && x.Name == inputMethodCPUName && x.Version == inputMethodCPUVersion));
+        if (matchingCPUInputMethods.Count() == 0)
         {
           if (_language.Name == "en-US")
             CPUInputMethod = InputMethodFactory.Find(KnownSignature.GarvilinSystem, "QwertyEN", 1);
@@ -685,7 +685,7 @@ namespace com.garvilin.WeatherTyping.game
             CPUInputMethod = InputMethodFactory.Find(KnownSignature.GarvilinSystem, "QwertyJP", 1);
         }
         else
-          CPUInputMethod = iimc.First();
+          CPUInputMethod = matchingCPUInputMethods.First();
       }
 
       foreach (InputMethod im in InputMethodFactory.InputMethods)
@@ -785,13 +785,13 @@ namespace com.garvilin.WeatherTyping.game
               {
                 if (oldKeyCustom == "AA==")
                 {
-                  keyboardAuthor = "Garvilin System";
+                  keyboardAuthor = KnownSignature.GarvilinSystem;
                   keyboardName = "106 キーボード";
                   keyboardVersion = 1;
                 }
                 if (oldKeyCustom == "AQ==")
                 {
-                  keyboardAuthor = "Garvilin System";
+                  keyboardAuthor = KnownSignature.GarvilinSystem;
                   keyboardName = "101 Keyboard";
                   keyboardVersion = 1;
                 }

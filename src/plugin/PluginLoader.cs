@@ -51,24 +51,24 @@ namespace com.garvilin.WeatherTyping.plugin {
             AssemblyInfos = new Dictionary<string, PluginLoader.AssemblyInfo>();
 
             // ドメインを作成する
-            PermissionSet p = new PermissionSet(PermissionState.None);
+            PermissionSet permissions = new PermissionSet(PermissionState.None);
             // Execution is the only permission in this set, so plugin code in the domain may run
             // but is granted nothing else by it.
-            p.AddPermission(new SecurityPermission(SecurityPermissionFlag.Execution));
+            permissions.AddPermission(new SecurityPermission(SecurityPermissionFlag.Execution));
 
             // セットアップ情報を作成する。
-            AppDomainSetup s = new AppDomainSetup();
-            s.ApplicationName = domainName;
-            s.ApplicationBase = path;
+            AppDomainSetup setup = new AppDomainSetup();
+            setup.ApplicationName = domainName;
+            setup.ApplicationBase = path;
 
             // 新しく作るドメインを信頼しても良いアセンブリとして、
             // PluginUtilを含むアセンブリを指定
             Assembly assembly = typeof(PluginUtil).Assembly;
             // Passing this strong name to CreateDomain makes the PluginUtil assembly fully trusted
             // inside the domain, while plugin assemblies get only the set above.
-            StrongName st = assembly.Evidence.GetHostEvidence<StrongName>();
+            StrongName strongName = assembly.Evidence.GetHostEvidence<StrongName>();
 
-            _domain = AppDomain.CreateDomain(domainName, null, s, p, st);
+            _domain = AppDomain.CreateDomain(domainName, null, setup, permissions, strongName);
 
             // PluginUtil lives in the new domain and is used from here through a proxy.
             Util = _domain.CreateInstanceAndUnwrap(
@@ -247,11 +247,11 @@ namespace com.garvilin.WeatherTyping.plugin {
         /// when none match.
         /// </summary>
         public static List<PluginLoader.TypeInfo> GetTypes(string interfaceName) {
-            List<PluginLoader.TypeInfo> ts = new List<PluginLoader.TypeInfo>();
+            List<PluginLoader.TypeInfo> types = new List<PluginLoader.TypeInfo>();
             foreach (var entry in AssemblyInfos) {
-                ts.AddRange(entry.Value.Types.Where(x => { return x.InterfaceName == interfaceName; }).Select(y => { return y; }));
+                types.AddRange(entry.Value.Types.Where(x => { return x.InterfaceName == interfaceName; }).Select(y => { return y; }));
             }
-            return ts;
+            return types;
         }
     }
 }

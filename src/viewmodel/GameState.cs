@@ -14,6 +14,7 @@ using System.Globalization;
 using com.garvilin.Common.Primitive;
 using System.Windows.Media.Imaging;
 using com.garvilin.Common.Log;
+using com.garvilin.WeatherTyping.plugin.input;
 
 namespace com.garvilin.WeatherTyping.viewmodel
 {
@@ -284,7 +285,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
             LogWriter.Instance.Out(player.Name + ":input[" + key + "]", LogWriter.LogLevel.DEBUG);
             // Key code 407 ends the round before the retired check, so it works even for a retired
             // player.
-            if (key == 407)
+            if (key == (int)WTKeyCode.KEY_ESCAPE)
             {
                 return new ExecCommand(CommandItem.Kind.back, 0, CommandItem.Result.End);
             }

@@ -154,10 +154,10 @@ namespace com.garvilin.WeatherTyping.viewmodel
                         com.garvilin.WeatherTyping.game.VersionWeatherTyping.InstanceApp.AdjustVersion(version);
 
                         //メッセージ数
-                        var num = StreamHelper.GetInt(reader);
+                        var messageCount = StreamHelper.GetInt(reader);
 
                         //メッセージ
-                        for (var cnt = 0; cnt < num; cnt++)
+                        for (var cnt = 0; cnt < messageCount; cnt++)
                         {
                             var id = StreamHelper.GetString(reader);
                             var data = StreamHelper.GetBytes(reader);
@@ -227,7 +227,7 @@ namespace com.garvilin.WeatherTyping.viewmodel
                         byte[] header = new byte[CommonNative.CheckSize];
                         // The header check is written first and is taken over the compressed
                         // plaintext. This is the layout Read expects: header, then encoded body.
-                        var ret = CommonNative.Instance.Functions.getCheck.Invoke(2, buf, buf.Length, header, header.Length);
+                        var ret = CommonNative.Instance.Functions.getCheck(2, buf, buf.Length, header, header.Length);
                         if (ret != 0)
                         {
                             LogWriter.Instance.Out("MessageHolder:getCheck:" + ret.ToString("x"));
@@ -240,23 +240,23 @@ namespace com.garvilin.WeatherTyping.viewmodel
                     //本体暗号化
                     {
                         long outsize = 0;
-                        var ret = CommonNative.Instance.Functions.Filter.Invoke(2, buf, buf.Length, null, ref outsize, true);
+                        var ret = CommonNative.Instance.Functions.Filter(2, buf, buf.Length, null, ref outsize, true);
                         if (ret != 0)
                         {
                             LogWriter.Instance.Out("MessageHolder:Write:" + ret.ToString("x"));
                             throw new Exception(ResourceManager.Instance.GetString("ErrorReplaySave"));
                         }
 
-                        var dec = new byte[outsize];
+                        var enc = new byte[outsize];
 
-                        ret = CommonNative.Instance.Functions.Filter.Invoke(2, buf, buf.Length, dec, ref outsize, true);
+                        ret = CommonNative.Instance.Functions.Filter(2, buf, buf.Length, enc, ref outsize, true);
                         if (ret != 0)
                         {
                             LogWriter.Instance.Out("MessageHolder:Write:" + ret.ToString("x"));
                             throw new Exception(ResourceManager.Instance.GetString("ErrorReplaySave"));
                         }
 
-                        await stream.WriteAsync(dec, 0, dec.Length);
+                        await stream.WriteAsync(enc, 0, enc.Length);
                     }
                 }
             }
