@@ -22,12 +22,12 @@ namespace com.garvilin.WeatherTyping.view {
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public static readonly DependencyProperty LebelProperty =
+        public static readonly DependencyProperty LabelProperty =
             DependencyProperty.Register("Label", typeof(string), typeof(KeyCodeSelector), new PropertyMetadata(""));
 
         public string Label {
-            get { return (string)GetValue(LebelProperty); }
-            set { SetValue(LebelProperty, value); }
+            get { return (string)GetValue(LabelProperty); }
+            set { SetValue(LabelProperty, value); }
         }
 
         public static readonly DependencyProperty KeyCodeProperty =

@@ -36,7 +36,7 @@ namespace com.garvilin.WeatherTyping.view {
             // Width is units × 46 − 4; for example 1.0 gives 42 and 1.5 gives 65.
             // KeyMarginConverter steps keys by the same 46, so neighbouring keys keep a 4-unit
             // gap.
-            return v * (47 - 1) - 4;
+            return v * 46 - 4;
         }
 
         /// <summary>

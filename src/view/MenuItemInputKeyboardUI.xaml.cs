@@ -86,17 +86,17 @@ namespace com.garvilin.WeatherTyping.view {
             }
 
             // Set filter for Input keyboard
-            ListCollectionView item = this._inputKeyboard.ItemsSource as ListCollectionView;
+            ListCollectionView view = this._inputKeyboard.ItemsSource as ListCollectionView;
             // If ItemsSource is not a ListCollectionView, no filter is applied and every keyboard
             // stays listed.
-            if (item != null)
+            if (view != null)
             {
                 // The filter reads menuItem.CurrentInputMethod each time it runs, not when it is
                 // assigned. Every item must be an InputKeyboardImpl, or the cast throws.
-                item.Filter = x =>
+                view.Filter = x =>
                 {
-                    IEnumerable<InputKeyboard> keyboard = menuItem.CurrentInputMethod.InputFilter.SupportedKeyboard;
-                    int count = keyboard.Count(y =>
+                    IEnumerable<InputKeyboard> supportedKeyboards = menuItem.CurrentInputMethod.InputFilter.SupportedKeyboard;
+                    int count = supportedKeyboards.Count(y =>
                     {
                         // Each entry of SupportedKeyboard is resolved through the factory by
                         // author, name and version and compared with the item.

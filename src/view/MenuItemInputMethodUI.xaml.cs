@@ -35,7 +35,7 @@ namespace com.garvilin.WeatherTyping.view
                     description += ResourceManager.Instance.GetString("PluginDisplayFormat1");
                     description += selectedInputMethod.Memo + "\r\n";
                 }
-                if ((selectedInputMethod.Author != null) & (selectedInputMethod.Author != ""))
+                if ((selectedInputMethod.Author != null) && (selectedInputMethod.Author != ""))
                 {
                     description += ResourceManager.Instance.GetString("PluginDisplayFormat2");
                     description += selectedInputMethod.Author + "\r\n";

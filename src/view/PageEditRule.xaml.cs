@@ -43,7 +43,7 @@ namespace com.garvilin.WeatherTyping.view
         private const int CPUSpeedIndex = 5;
         private const int CPUInputMethodIndex = 6;
         private const int WordCountIndex = 7;
-        private const int WordCompleteIndex = 8;
+        private const int WinAllIndex = 8;
         private static PageEditRule _instance;
         #endregion
         #region property
@@ -205,8 +205,7 @@ namespace com.garvilin.WeatherTyping.view
             _instance = new PageEditRule();
             try
             {
-                string test = await WeatherTypingApplication.Instance.ReadReplay(replay);
-                string result = test;
+                string result = await WeatherTypingApplication.Instance.ReadReplay(replay);
                 if (check != null && !result.Equals(check, StringComparison.InvariantCultureIgnoreCase))
                 {
                     LogWriter.Instance.Out("PageRankingItem: OnReplay: Wrong Replay Data", LogWriter.LogLevel.ERROR);
@@ -252,7 +251,7 @@ namespace com.garvilin.WeatherTyping.view
             await WeatherTypingApplication.Instance.ReadHistory();
 
             //座席
-            List<InputMethod> methods = InputMethodFactory.InputMethods.ToList<InputMethod>();
+            List<InputMethod> methods = InputMethodFactory.InputMethods.ToList();
             // Orders by name, then by descending version, so for the same name the newest version
             // comes first (versions 2 and 3 give 3 - 2 = 1, putting 3 ahead). The de-duplication
             // below keeps the first method per Author and Name, so the newest one that loaded and
@@ -309,7 +308,7 @@ namespace com.garvilin.WeatherTyping.view
                 choicedMethod = inputMethods.First();
             }
             //キーボード
-            List<InputKeyboardImpl> keyboards = InputKeyboardFactory.InputKeyboards.ToList<InputKeyboardImpl>();
+            List<InputKeyboardImpl> keyboards = InputKeyboardFactory.InputKeyboards.ToList();
             // Same ordering as the input methods: name, then newest version first, so
             // de-duplication keeps the newest usable keyboard.
             keyboards.Sort((x, y) =>
@@ -344,23 +343,23 @@ namespace com.garvilin.WeatherTyping.view
                 choicedKeyboard = inputKeyboards.First();
             }
             //文字数
-            ObservableCollection<MenuItemComboBox.Item> wordCounts = new ObservableCollection<MenuItemComboBox.Item>();
+            ObservableCollection<MenuItemComboBox.Item> cpuSpeeds = new ObservableCollection<MenuItemComboBox.Item>();
             // Thirty speed choices, 50, 100 … 1500.
             for (int i = 50; i <= 1500; i += 50)
             {
-                wordCounts.Add(new MenuItemComboBox.Item { Name = i.ToString() });
+                cpuSpeeds.Add(new MenuItemComboBox.Item { Name = i.ToString() });
             }
-            MenuItemComboBox.Item defaultWordCount = null;
+            MenuItemComboBox.Item defaultCPUSpeed = null;
 
             //デフォルトの文字数
-            List<MenuItemComboBox.Item> wordcounts = wordCounts.Cast<MenuItemComboBox.Item>().Where(x => x.Name == WeatherTypingConfig.Instance.CPUSpeed.ToString()).ToList<MenuItemComboBox.Item>();
-            if (wordcounts.Count() == 1)
+            List<MenuItemComboBox.Item> savedSpeeds = cpuSpeeds.Where(x => x.Name == WeatherTypingConfig.Instance.CPUSpeed.ToString()).ToList();
+            if (savedSpeeds.Count() == 1)
             {
-                defaultWordCount = wordcounts.First();
+                defaultCPUSpeed = savedSpeeds.First();
             }
             else
             {
-                defaultWordCount = wordCounts.First();
+                defaultCPUSpeed = cpuSpeeds.First();
             }
 
             //CPU用の座席
@@ -396,39 +395,39 @@ namespace com.garvilin.WeatherTyping.view
                 choicedCPUMethod = cpuInputMethods.First();
             }
 
-            ObservableCollection<MenuItemComboBox.Item> wordCounts2 = new ObservableCollection<MenuItemComboBox.Item>();
+            ObservableCollection<MenuItemComboBox.Item> wordCounts = new ObservableCollection<MenuItemComboBox.Item>();
             MenuItemComboBox.Item choicedWordCount = null;
             // Ten preset word counts, 10 … 100. The box is editable, so Text may hold any value;
             // Check and Save handle values outside the list.
             for (int i = 10; i <= 100; i += 10)
             {
-                MenuItemComboBox.Item j = new MenuItemComboBox.Item { Name = i.ToString() };
+                MenuItemComboBox.Item entry = new MenuItemComboBox.Item { Name = i.ToString() };
                 // When the saved count is not one of the presets, no entry is selected, but Text
                 // below still shows the saved number.
                 if (i == WeatherTypingConfig.Instance.Rule.Words)
                 {
-                    choicedWordCount = j;
+                    choicedWordCount = entry;
                 }
-                wordCounts2.Add(j);
+                wordCounts.Add(entry);
             }
             ObservableCollection<MenuItemComboBox.Item> winAll = new ObservableCollection<MenuItemComboBox.Item>();
             MenuItemComboBox.Item choicedWinAll = null;
-            var item1 = new MenuItemComboBox.Item { Name = ResourceManager.Instance.GetString("RuleWinAllTotalPoint"), Description = ResourceManager.Instance.GetString("RuleWinAllTotalPointDescription") };
+            var totalPointItem = new MenuItemComboBox.Item { Name = ResourceManager.Instance.GetString("RuleWinAllTotalPoint"), Description = ResourceManager.Instance.GetString("RuleWinAllTotalPointDescription") };
             if (WeatherTypingConfig.Instance.Rule.WinAll == model.Rule.WinAllType.TotalPoint)
             {
-                choicedWinAll = item1;
+                choicedWinAll = totalPointItem;
             }
-            winAll.Add(item1);
-            var item2 = new MenuItemComboBox.Item { Name = ResourceManager.Instance.GetString("RuleWinAllWords"), Description = ResourceManager.Instance.GetString("RuleWinAllWordsDescription") };
+            winAll.Add(totalPointItem);
+            var wordsItem = new MenuItemComboBox.Item { Name = ResourceManager.Instance.GetString("RuleWinAllWords"), Description = ResourceManager.Instance.GetString("RuleWinAllWordsDescription") };
             if (WeatherTypingConfig.Instance.Rule.WinAll == model.Rule.WinAllType.Word)
             {
-                choicedWinAll = item2;
+                choicedWinAll = wordsItem;
             }
-            winAll.Add(item2);
+            winAll.Add(wordsItem);
             // An unknown saved win condition falls back to total points.
             if (choicedWinAll == null)
             {
-                choicedWinAll = item1;
+                choicedWinAll = totalPointItem;
             }
             Items = new ObservableCollection<MenuItemBase>
             {
@@ -522,14 +521,14 @@ namespace com.garvilin.WeatherTyping.view
                     ID = "CPUSpeed",
                     Name = ResourceManager.Instance.GetString("RuleCPUSpeed"),
                     Description = ResourceManager.Instance.GetString("RuleCPUSpeedDescription"),
-                    Items = wordCounts,
-                    Selected = defaultWordCount,
+                    Items = cpuSpeeds,
+                    Selected = defaultCPUSpeed,
                     Tag = new HashSet<WeatherTypingApplication.GameMode>()
                     {
                         WeatherTypingApplication.GameMode.CPU
                     },
                     ComboChanged = OnCPUSpeedChanged,
-                    Text = defaultWordCount.Name
+                    Text = defaultCPUSpeed.Name
                 },
                 //CPUの入力方式
                 new MenuItemInputMethod()
@@ -551,7 +550,7 @@ namespace com.garvilin.WeatherTyping.view
                     ID = "WordCount",
                     Name = ResourceManager.Instance.GetString("RuleWordCount"),
                     Description = ResourceManager.Instance.GetString("RuleWordCountDescription"),
-                    Items = wordCounts2,
+                    Items = wordCounts,
                     Selected = choicedWordCount,
                     Tag = new HashSet<WeatherTypingApplication.GameMode>()
                     {
@@ -658,23 +657,23 @@ namespace com.garvilin.WeatherTyping.view
 
         private void InitWord()
         {
-            List<string> list = new List<string>();
-            List<int> list2 = new List<int>();
-            // list2 holds indexes into list; only those files are loaded.
-            WordSourceLocal.GetWordList(list, list2);
+            List<string> filenames = new List<string>();
+            List<int> indexMap = new List<int>();
+            // indexMap holds indexes into filenames; only those files are loaded.
+            WordSourceLocal.GetWordList(filenames, indexMap);
             _words.Clear();
 
-            foreach (int i in list2)
+            foreach (int i in indexMap)
             {
                 // A word file that fails with an IOException is left out of the list. Other
                 // exceptions propagate.
                 try
                 {
-                    string path = System.IO.Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderWord"), list[i]);
+                    string path = System.IO.Path.Combine(PathManager.GetWritePath(), ResourceManager.Instance.GetString("FolderWord"), filenames[i]);
                     WordSource ws = new WordSourceFactory().CreateWordSource(path, true, null);
                     _words.Add(new WordDisplay()
                     {
-                        FileName = list[i],
+                        FileName = filenames[i],
                         WordName = ws.Name,
                         Author = ws.Author,
                         Language = ws.Language,
@@ -950,9 +949,9 @@ namespace com.garvilin.WeatherTyping.view
             }
 
             //勝利条件
-            if (((HashSet<WeatherTypingApplication.GameMode>)Items[WordCompleteIndex].Tag).Contains(WeatherTypingApplication.Instance.GetGameMode()))
+            if (((HashSet<WeatherTypingApplication.GameMode>)Items[WinAllIndex].Tag).Contains(WeatherTypingApplication.Instance.GetGameMode()))
             {
-                MenuItemComboBox mi = Items[WordCompleteIndex] as MenuItemComboBox;
+                MenuItemComboBox mi = Items[WinAllIndex] as MenuItemComboBox;
                 if (mi.Selected.Name == ResourceManager.Instance.GetString("RuleWinAllTotalPoint"))
                 {
                     WeatherTypingConfig.Instance.Rule.WinAll = model.Rule.WinAllType.TotalPoint;
@@ -1006,21 +1005,21 @@ namespace com.garvilin.WeatherTyping.view
             MenuItemComboBoxUI comboBoxUI = VisualHelper.FindVisualParent<MenuItemComboBoxUI>(sender as ComboBox);
             if (comboBoxUI != null)
             {
-                _ruleItems.SelectedItem = ((FrameworkElement)comboBoxUI).DataContext;
+                _ruleItems.SelectedItem = comboBoxUI.DataContext;
             }
 
             //MenuItemInputMethodUIだったら親のDataContextを取り出す
-            MenuItemInputMethodUI mim = VisualHelper.FindVisualParent<MenuItemInputMethodUI>(sender as ComboBox);
-            if (mim != null)
+            MenuItemInputMethodUI inputMethodUI = VisualHelper.FindVisualParent<MenuItemInputMethodUI>(sender as ComboBox);
+            if (inputMethodUI != null)
             {
-                _ruleItems.SelectedItem = mim.DataContext;
+                _ruleItems.SelectedItem = inputMethodUI.DataContext;
             }
 
             //MenuItemInputKeyboardUIだったら親のDataContextを取り出す
-            MenuItemInputKeyboardUI min = VisualHelper.FindVisualParent<MenuItemInputKeyboardUI>(sender as ComboBox);
-            if (min != null)
+            MenuItemInputKeyboardUI inputKeyboardUI = VisualHelper.FindVisualParent<MenuItemInputKeyboardUI>(sender as ComboBox);
+            if (inputKeyboardUI != null)
             {
-                _ruleItems.SelectedItem = min.DataContext;
+                _ruleItems.SelectedItem = inputKeyboardUI.DataContext;
             }
             // Re-runs Check through IsOKEnabled, which also refreshes Error and Info.
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsOKEnabled"));
@@ -1108,12 +1107,12 @@ namespace com.garvilin.WeatherTyping.view
                 return true;
             }
             InputMethod method = im.SelectedInputMethod.InputMethod;
-            MenuItemComboBox selected = Items[WordNameIndex] as MenuItemComboBox;
-            if (selected.Selected == null)
+            MenuItemComboBox wordItem = Items[WordNameIndex] as MenuItemComboBox;
+            if (wordItem.Selected == null)
             {
                 return true;
             }
-            WordDisplay word = selected.Selected as WordDisplay;
+            WordDisplay word = wordItem.Selected as WordDisplay;
             // A word list with no language, or a method that lists no languages, matches anything.
             // Otherwise the method must list the word's language.
             if (word.Language == "" || method.Language.Count() == 0 || method.Language.Contains(word.Language))
@@ -1133,7 +1132,7 @@ namespace com.garvilin.WeatherTyping.view
         #endregion
 
         #region keyboard
-        private static WeatherTypingApplication.GameMode _lastmode = default(WeatherTypingApplication.GameMode);
+        private static WeatherTypingApplication.GameMode _lastmode = WeatherTypingApplication.GameMode.None;
 
         /// <summary>
         /// Only OK and Back trigger a command, yet every key is reported as handled.

@@ -68,10 +68,10 @@ namespace com.garvilin.WeatherTyping.view
 
 				// The saved language is preselected only when exactly one item name matches it;
 				// otherwise selected stays null.
-				var tmp = items.Cast<MenuItemComboBox.Item>().Where(x => { return x.Name == WeatherTypingConfig.Instance.Language; });
-				if (tmp.Count() == 1)
+				var matches = items.Where(x => { return x.Name == WeatherTypingConfig.Instance.Language; });
+				if (matches.Count() == 1)
 				{
-					selected = tmp.First();
+					selected = matches.First();
 				}
 				PreferenceMenus.Add(new MenuItemComboBox
 				{

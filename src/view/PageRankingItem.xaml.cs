@@ -40,11 +40,10 @@ namespace com.garvilin.WeatherTyping.view
         public ObservableCollection<ChartLine> AccuracyLines { get; set; }
 
         /// <summary>
-        /// Hides the base member with new, and this type implements INotifyPropertyChanged itself.
-        /// Bindings reach this event through the interface, while code holding a PageRankingDetail
-        /// reference sees the base one.
+        /// This type implements INotifyPropertyChanged itself, and bindings reach this event
+        /// through the interface.
         /// </summary>
-        public new event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// Set by InitList. Column-size updates are ignored until the list has reported its first
@@ -136,7 +135,7 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         private void OnPageLoaded(object sender, RoutedEventArgs e)
         {
-            ObservableCollection<SmartListView.ColumnInfo> items = new ObservableCollection<SmartListView.ColumnInfo>
+            ObservableCollection<SmartListView.ColumnInfo> columns = new ObservableCollection<SmartListView.ColumnInfo>
             {
                 new SmartListView.ColumnInfo{
                     type = SmartListView.ColumnType.Number, 
@@ -201,7 +200,7 @@ namespace com.garvilin.WeatherTyping.view
                 RankingItemList.DefaultSort = "Complete";
             }
             // The callbacks are attached only after Init returns.
-            RankingItemList.Init(items);
+            RankingItemList.Init(columns);
             RankingItemList.InitCallback += InitList;
             RankingItemList.UpdateCallback += UpdateList;
         }

@@ -13,6 +13,7 @@ using com.garvilin.Common.UI;
 using com.garvilin.Common.Util;
 using com.garvilin.WeatherTyping.game;
 using com.garvilin.WeatherTyping.model.history;
+using com.garvilin.WeatherTyping.model.input;
 using File = com.garvilin.Common.IO.File;
 using Path = System.IO.Path;
 
@@ -452,17 +453,17 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         /// <param name="item"></param>
         /// <param name="name"></param>
-        /// <param name="oldItem"></param>
-        /// <param name="newItem"></param>
-        private void OnEdit(ISmartListItem item, string name, string oldItem, string newItem)
+        /// <param name="oldText"></param>
+        /// <param name="newText"></param>
+        private void OnEdit(ISmartListItem item, string name, string oldText, string newText)
         {
             if (name == "Comment")
             {
-                if (oldItem != newItem)
+                if (oldText != newText)
                 {
                     // A user edit has already changed the cell, so edit is false and only the undo
                     // entry and the save are done. Unchanged text pushes nothing.
-                    ChangeComment(item, oldItem, newItem, true, false);
+                    ChangeComment(item, oldText, newText, true, false);
                 }
             }
         }
@@ -526,11 +527,11 @@ namespace com.garvilin.WeatherTyping.view
             }
         }
 
-        private async void ChangeComment(ISmartListItem items, string oldComment, string newComment, bool pushundo, bool edit)
+        private async void ChangeComment(ISmartListItem item, string oldComment, string newComment, bool pushundo, bool edit)
         {
             if (edit)
             {
-                (items as HistoryItem).Comment = newComment;
+                (item as HistoryItem).Comment = newComment;
             }
             // An edit pushes an undo entry; undo and redo of a comment only save it.
             if (pushundo)
@@ -538,7 +539,7 @@ namespace com.garvilin.WeatherTyping.view
                 _undoInfo.Push(new EditInfo
                 {
                     Kind = EditKind.EditChangeComment,
-                    Items = new List<HistoryItem> { items as HistoryItem },
+                    Items = new List<HistoryItem> { item as HistoryItem },
                     OldComment = oldComment,
                     NewComment = newComment
                 });
@@ -638,15 +639,15 @@ namespace com.garvilin.WeatherTyping.view
             switch (key)
             {
                 // 行削除
-                case 421:
+                case (int)KeyCode.DELETE:
                     OnDelete();
                     break;
                 // アンドゥ
-                case 2273:
+                case (int)(VirtualKeyCode.Control | KeyCode.KEY_Z):
                     OnUndo();
                     break;
                 // リドゥ
-                case 2272:
+                case (int)(VirtualKeyCode.Control | KeyCode.KEY_Y):
                     OnRedo();
                     break;
             }

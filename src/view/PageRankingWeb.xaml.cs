@@ -30,10 +30,10 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         static Mutex _mutex = new Mutex(false);
         /// <summary>
-        /// Hides the base member with new. Bindings reach this event through the
-        /// INotifyPropertyChanged interface this type implements.
+        /// Bindings reach this event through the INotifyPropertyChanged interface this type
+        /// implements.
         /// </summary>
-        public new event PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public ObservableCollection<ISmartListItem> Items { get { return _items; } }
 
@@ -116,12 +116,11 @@ namespace com.garvilin.WeatherTyping.view
             // Columns are set up on the UI thread after every load attempt, failed ones included.
             // A call that returned early at the mutex skips this.
             UIDispatcher.UIDispatch(
-                new Action(
                     () =>
                     {
                         // The Name column links to each entry's Link property, and clicks go to
                         // OnClickMember.
-                        ObservableCollection<SmartListView.ColumnInfo> items = new ObservableCollection<SmartListView.ColumnInfo>
+                        ObservableCollection<SmartListView.ColumnInfo> columns = new ObservableCollection<SmartListView.ColumnInfo>
                         {
                             new SmartListView.ColumnInfo{
                                 type = SmartListView.ColumnType.Text, 
@@ -183,7 +182,7 @@ namespace com.garvilin.WeatherTyping.view
                             },
                         };
 
-                        RankingWeb.Init(items);
+                        RankingWeb.Init(columns);
                         // InitList does nothing on this page; column sizing is done in UpdateList
                         // instead.
                         // Init runs on every load, so the callbacks are taken off before they are added.
@@ -192,7 +191,6 @@ namespace com.garvilin.WeatherTyping.view
                         RankingWeb.InitCallback += InitList;
                         RankingWeb.UpdateCallback += UpdateList;
                     }
-                )
             );
 
         }

@@ -3,6 +3,7 @@ using com.garvilin.Common.Log;
 using com.garvilin.Common.Primitive;
 using com.garvilin.Common.Resource;
 using com.garvilin.Common.UI;
+using com.garvilin.Common.Util;
 using com.garvilin.WeatherTyping.game;
 using System;
 using System.Collections.ObjectModel;
@@ -101,13 +102,13 @@ namespace com.garvilin.WeatherTyping.view
             // ItemsControls.
             Menus1 = new ObservableCollection<MenuItem>
             {
-                new MenuItem { Menu = Command.Single, Name = ResourceManager.Instance.GetString("TitleSingleName"), Detail=ResourceManager.Instance.GetString("TitleSingleDetail"), AccessKey = "S" , GameKey=218},
-                new MenuItem { Menu = Command.CPU, Name = ResourceManager.Instance.GetString("TitleCPUName"), Detail=ResourceManager.Instance.GetString("TitleCPUDetail"), AccessKey = "C" , GameKey=202},
+                new MenuItem { Menu = Command.Single, Name = ResourceManager.Instance.GetString("TitleSingleName"), Detail=ResourceManager.Instance.GetString("TitleSingleDetail"), AccessKey = "S" , GameKey=(int)KeyCode.KEY_S},
+                new MenuItem { Menu = Command.CPU, Name = ResourceManager.Instance.GetString("TitleCPUName"), Detail=ResourceManager.Instance.GetString("TitleCPUDetail"), AccessKey = "C" , GameKey=(int)KeyCode.KEY_C},
             };
             Menus2 = new ObservableCollection<MenuItem>
             {
-                new MenuItem { Menu = Command.Record, Name = ResourceManager.Instance.GetString("TitleRecordName"), Detail=ResourceManager.Instance.GetString("TitleRecordDetail"), AccessKey = "R" , GameKey=217},
-                new MenuItem { Menu = Command.Preference, Name = ResourceManager.Instance.GetString("TitlePreferenceName"), Detail=ResourceManager.Instance.GetString("TitlePreferenceDetail"), AccessKey = "P" , GameKey=215},
+                new MenuItem { Menu = Command.Record, Name = ResourceManager.Instance.GetString("TitleRecordName"), Detail=ResourceManager.Instance.GetString("TitleRecordDetail"), AccessKey = "R" , GameKey=(int)KeyCode.KEY_R},
+                new MenuItem { Menu = Command.Preference, Name = ResourceManager.Instance.GetString("TitlePreferenceName"), Detail=ResourceManager.Instance.GetString("TitlePreferenceDetail"), AccessKey = "P" , GameKey=(int)KeyCode.KEY_P},
             };
             InitializeComponent();
             this.DataContext = this;
@@ -122,10 +123,10 @@ namespace com.garvilin.WeatherTyping.view
             var target = _menu1.ItemContainerGenerator.ContainerFromIndex(0);
             if (target != null)
             {
-                var v = target.FindVisualChild<Button>();
-                if (v != null)
+                var button = target.FindVisualChild<Button>();
+                if (button != null)
                 {
-                    v.Focus();
+                    button.Focus();
                 }
             }
         }
@@ -137,11 +138,11 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         private void OnClickMenu(object sender, MouseButtonEventArgs e)
         {
-            var preesnter = (sender as DependencyObject).FindVisualParent<ContentPresenter>();
-            if (preesnter != null)
+            var presenter = (sender as DependencyObject).FindVisualParent<ContentPresenter>();
+            if (presenter != null)
             {
-                var item1 = _menu1.ItemContainerGenerator.ItemFromContainer(preesnter) as MenuItem;
-                var item2 = _menu2.ItemContainerGenerator.ItemFromContainer(preesnter) as MenuItem;
+                var item1 = _menu1.ItemContainerGenerator.ItemFromContainer(presenter) as MenuItem;
+                var item2 = _menu2.ItemContainerGenerator.ItemFromContainer(presenter) as MenuItem;
                 if (item1 != null)
                 {
                     OnMenu(item1.Menu);
@@ -158,11 +159,11 @@ namespace com.garvilin.WeatherTyping.view
         /// </summary>
         private void OnClickButton(object sender, RoutedEventArgs e)
         {
-            var preesnter = (sender as DependencyObject).FindVisualParent<ContentPresenter>();
-            if (preesnter != null)
+            var presenter = (sender as DependencyObject).FindVisualParent<ContentPresenter>();
+            if (presenter != null)
             {
-                var item1 = _menu1.ItemContainerGenerator.ItemFromContainer(preesnter) as MenuItem;
-                var item2 = _menu2.ItemContainerGenerator.ItemFromContainer(preesnter) as MenuItem;
+                var item1 = _menu1.ItemContainerGenerator.ItemFromContainer(presenter) as MenuItem;
+                var item2 = _menu2.ItemContainerGenerator.ItemFromContainer(presenter) as MenuItem;
                 if (item1 != null)
                 {
                     OnMenu(item1.Menu);
@@ -178,12 +179,12 @@ namespace com.garvilin.WeatherTyping.view
         /// The method is async void, so exceptions are caught here. Otherwise they would escape to
         /// the dispatcher. Errors are logged and their message is passed to OnError.
         /// </summary>
-        public async void OnMenu(Command symbol)
+        public async void OnMenu(Command command)
         {
             try
             {
                 WeatherTypingApplication.Instance.PlaySound("click");
-                switch (symbol)
+                switch (command)
                 {
                     case Command.Single:
                         WeatherTypingApplication.Instance.SetGameMode(WeatherTypingApplication.GameMode.Single);
@@ -196,7 +197,7 @@ namespace com.garvilin.WeatherTyping.view
                     case Command.Record:
                         // History is awaited before navigating so the ranking page opens on loaded
                         // data. A failed read skips navigation and goes to the catch block.
-                        await ReadHistorySync();
+                        await ReadHistoryAsync();
                         WeatherTypingApplication.Instance.Navigate(PageRanking.Instance());
                         break;
                     case Command.Preference:
@@ -211,7 +212,7 @@ namespace com.garvilin.WeatherTyping.view
             }
         }
 
-        private async System.Threading.Tasks.Task ReadHistorySync()
+        private async System.Threading.Tasks.Task ReadHistoryAsync()
         {
             await WeatherTypingApplication.Instance.ReadHistory();
         }

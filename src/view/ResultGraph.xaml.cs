@@ -187,14 +187,14 @@ namespace com.garvilin.WeatherTyping.view {
             // at the first word nobody completed. A tie between several players gets a white
             // marker.
             for (int word = 0; word < _words; ++word) {
-                var result = Result.PlayerScores.Where(score => (score as HistoryItem.PlayerScore).CompleteHistory.Exists(x => x == word)).Select(score => new WinPlayer() { PlayerColor=brushes[score], Word = word } );
-                if (result.Count() == 0) {
+                var winners = Result.PlayerScores.Where(score => (score as HistoryItem.PlayerScore).CompleteHistory.Exists(x => x == word)).Select(score => new WinPlayer() { PlayerColor=brushes[score], Word = word } );
+                if (winners.Count() == 0) {
                     break;
                 }
-                if (result.Count() > 1) {
+                if (winners.Count() > 1) {
                     WinPlayers.Add(new WinPlayer() { PlayerColor = new SolidColorBrush(Colors.White), Word = word });
                 } else {
-                    WinPlayers.Add(result.First());
+                    WinPlayers.Add(winners.First());
                 }
             }
 
@@ -218,7 +218,7 @@ namespace com.garvilin.WeatherTyping.view {
                     // Each marker is one word wide and offset by half a word. For example, width
                     // 600 with a 100-wide axis and 10 words gives 50 per word, so word 3 starts at
                     // 175.
-                    WinPlayersUI.Add(new WinPlayerUI() { PlayerColor = item.PlayerColor, Margin = new Thickness(wordWidth/2 + (double)item.Word * wordWidth, 0, 0, 0), Width = wordWidth});
+                    WinPlayersUI.Add(new WinPlayerUI() { PlayerColor = item.PlayerColor, Margin = new Thickness(wordWidth/2 + item.Word * wordWidth, 0, 0, 0), Width = wordWidth});
                 }
             }
         }
